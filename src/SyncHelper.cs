@@ -1,0 +1,427 @@
+using IxneTra.Properties;
+using Microsoft.CSharp.RuntimeBinder;
+using Newtonsoft.Json;
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net.Http;
+using System.Windows.Forms;
+
+namespace IxneTra
+{
+    public class SyncHelper
+    {
+        private static readonly object _lock = new object();
+
+        [AuthorInfo(message = "IdleSync Performs Upload & Remove in idle time")]
+        public int IdleSync(ActionToPerform action)
+        {
+            // Returns 0 when sync is off or on any unhandled error, 2 when the cloud has no
+            // accounts, and 1 after a full pass. With no accounts, nothing local is deleted.
+            if (Settings.Default.autometicSync == false) return 0;
+
+            try
+            {
+                var accountList = APIHelper.GetAccountList();
+
+                // An empty or null account list stops the pass here. Without this check, the
+                // account cleanup below would treat every local account folder as unwanted and
+                // delete it.
+                if (!(accountList?.Count > 0)) return 2;
+
+                foreach (var account in accountList)
+                {
+                    account.accountName = Common.ReplaceChars(account.accountName);
+                    var sectionList = APIHelper.GetSectionList(account.accountId, account.isPartialAccount, account.accountName);
+                    if (!(sectionList?.Count > 0)) continue;
+
+                    foreach (var folder in sectionList)
+                    {
+                        folder.sectionName = Common.ReplaceChars(folder.sectionName);
+                        List<APIHelper.NorvinixInfo> lstCloud = new List<APIHelper.NorvinixInfo>();
+                        List<APIHelper.NorvinixInfo> lstCloudFile = new List<APIHelper.NorvinixInfo>();
+
+                        string path = Common.GetWorkingDirectory();
+                        var accountPath = Common.FolderExist(account.accountId, true);
+                        // "NA" from FolderExist means no mapped folder exists for the account, so
+                        // the default Norvinix\<accountName> path under the working directory is
+                        // used.
+                        path = accountPath == "NA" ? path = Path.Combine(path, @"Norvinix\" + account.accountName) : accountPath;
+
+                        string directorypath = Path.Combine(path, folder.sectionName);
+                        if (account.isPartialAccount)
+                        {
+                            string partialSectionPath = Common.FolderExist(folder.sectionid, false);
+                            // For partial accounts the section folder comes from the section id
+                            // mapping. If it is unmapped, the path falls back to the account
+                            // folder itself, so the scan then covers the whole account.
+                            directorypath = Path.Combine(path, partialSectionPath == "NA" ? "" : partialSectionPath);
+                        }
+                        // fetching shared folder and files details from cloud
+                        lstCloud = Common.GetFolderRecursive("0",  folder.sectionid);
+                        lstCloudFile = Common.GetFileRecursive(lstCloud, folder.sectionid );
+
+                        List<string> lstCloudFolder = lstCloud.Select(c => Common.ReplaceChars(c.Name)).ToList();
+                        List<string> lstCloudFiles = lstCloudFile.Select(c => Common.ReplaceChars(c.Name)).ToList();
+
+                        List<string> lstDircectories = Directory.Exists(directorypath) ? Directory.GetDirectories(directorypath, "*", SearchOption.AllDirectories).ToList() : new List<string>();
+                        // Files are compared with the cloud by bare file name only, across every
+                        // subfolder, so a local file is kept when any cloud file in the section
+                        // has the same name, whatever folder holds it. The $norvinixInfo.ini and
+                        // desktop.ini markers are never acted on.
+                        List<string> lstFiles = Directory.Exists(directorypath) ? Directory.GetFiles(directorypath, "*", SearchOption.AllDirectories).Where(name => !name.Contains("$norvinixInfo.ini") && !name.Contains("desktop.ini")).ToList() : new List<string>();
+
+                        // Folders are likewise matched by last path segment only, against cloud
+                        // names passed through ReplaceChars, so local names must use the same
+                        // replaced characters or every folder would count as missing. Both queries
+                        // are lazy and are evaluated during the loops below.
+                        var folderAction = lstDircectories.Where(item => !lstCloudFolder.Contains(Common.GetLastFolder(item)));
+                        var fileAction = lstFiles.Where(item => !lstCloudFiles.Contains(Common.GetLastFolder(item)));
+
+                        foreach (var fd in folderAction)
+                        {
+                            DirectoryInfo info = new DirectoryInfo(fd);
+
+
+                            // A folder created within the last two minutes is never removed, which
+                            // gives a new local folder time to be uploaded before a Remove pass
+                            // would treat it as absent from the cloud.
+                            if (action == ActionToPerform.Remove && info.CreationTime < DateTime.Now.AddMinutes(-2))
+                            {
+                                VeldefenSyncingLog.DeleteTaskLog("*** DELETING FOLDER *** -> " + info.FullName);
+
+                                string cloudItems = "";
+                                foreach (var cl in lstCloudFolder)
+                                {
+                                    cloudItems = cloudItems + cl + Environment.NewLine;
+                                }
+
+                                VeldefenSyncingLog.DeleteTaskLog("*** FOLDER ON CLOUD *** -> " + cloudItems);
+
+                                string localItems = "";
+                                foreach (var cl in lstDircectories)
+                                {
+                                    localItems = localItems + cl + Environment.NewLine;
+                                }
+
+                                VeldefenSyncingLog.DeleteTaskLog("*** LOCAL FOLDER *** -> " + localItems);
+
+                                // The deletion is recorded in Global.ChangesCollections before
+                                // Directory.Delete, and both happen under one lock, so whatever
+                                // handles that collection sees the delete already marked as not
+                                // processable rather than as a fresh local change. Contains keeps
+                                // the same path from being added twice.
+                                lock (_lock)
+                                {
+                                    string fullname;
+                                    fullname = fd.ToString();
+                                    if (!Global.Contains(fullname, WatcherChangeTypes.Deleted))
+                                    {
+                                        Global.ChangesCollections.Add(new ChangesCollection()
+                                        {
+                                            FullName = fullname,
+                                            Name = Common.GetLastFolder(fd.ToString()),
+                                            Type = WatcherChangeTypes.Deleted,
+                                            isFile = false,
+                                            isProcessable = false
+                                        });
+                                    }
+                                    // Recursive delete removes the whole subtree. Subfolders that
+                                    // were also missing from the cloud may already be gone when
+                                    // their turn comes. In that case Delete throws, and the outer
+                                    // catch ends the whole pass with a return of 0.
+                                    Directory.Delete(fd.ToString(), true);
+                                }
+                            }
+
+                            if (action == ActionToPerform.Upload)
+                            {
+                                string folderPath = fd.ToString();
+                                try
+                                {
+                                    string parentid = "0";
+                                    // If the folder already has an info file, the folder itself is
+                                    // posted again under its parent's id. The parent is the id
+                                    // stored beside the parent folder, or
+                                    // Settings.Default.folderId when the parent has none. The
+                                    // response is not saved, so the folder's existing id is kept.
+                                    if (File.Exists(folderPath + Common.folderinfo))
+                                    {
+                                        parentid = Common.GetInfo(folderPath + Common.folderinfo);
+                                        string mainFolder = Common.RemoveLastFolder(folderPath);
+                                        if (File.Exists(mainFolder + Common.folderinfo))
+                                        {
+                                            string mainFolderParentID = Common.GetInfo(mainFolder + Common.folderinfo);
+                                            APIHelper.PostAPI(APIConstants.Folder, new { parentResourceId = mainFolderParentID, folderName = Common.GetLastFolder(folderPath) });
+                                        }
+                                        else
+                                        {
+                                            APIHelper.PostAPI(APIConstants.Folder, new { parentResourceId = Settings.Default.folderId, folderName = Common.GetLastFolder(folderPath) });
+
+                                        }
+                                    }
+                                    else
+                                    {
+                                        // A folder with no info file is new. Its parent id comes
+                                        // from the parent's info file, or from the root folderId.
+                                        // The returned id is written beside the folder so that its
+                                        // files and subfolders can find their parent id later.
+                                        if (File.Exists(Common.RemoveLastFolder(folderPath) + Common.folderinfo))
+                                        {
+                                            parentid = Common.GetInfo(Common.RemoveLastFolder(folderPath) + Common.folderinfo);
+                                        }
+                                        else
+                                        {
+                                            parentid = Settings.Default.folderId;
+                                        }
+                                        string data = APIHelper.PostAPI(APIConstants.Folder, new { parentResourceId = parentid, folderName = Common.GetLastFolder(folderPath) });
+                                        dynamic responseData = JsonConvert.DeserializeObject(data);
+                                        // This is a plain substring test on the raw response, so
+                                        // any body containing "id" passes, and the indexer below
+                                        // decides whether an id is actually present.
+                                        if (data.Contains("id"))
+                                        {
+                                            Common.SaveInfo(Convert.ToString(responseData["id"]), folderPath);
+
+                                        }
+                                    }
+                                }
+                                catch (Exception ex)
+                                {
+                                    VeldefenSyncingLog.ErrorLog(Common.GetExceptionDetails(ex));
+                                }
+                            }
+                        }
+
+                        foreach (var fz in fileAction)
+                        {
+                            FileInfo info = new FileInfo(fz);
+
+                            // A local file is only removed when it has not been accessed for 55
+                            // minutes. A recently opened or newly created file survives a Remove
+                            // pass even if the cloud no longer lists it.
+                            if (action == ActionToPerform.Remove && info.LastAccessTime < DateTime.Now.AddMinutes(-55))
+                            {
+                                Common.Delete(fz.ToString());
+                            }
+
+                            if (action == ActionToPerform.Upload)
+                            {
+                                string filePath = fz.ToString();
+                                try
+                                {
+                                    string parentid = "0";
+
+                                    // Files sitting directly in a folder named Norvinix go to the
+                                    // root folderId. Other files need an info file in their own
+                                    // folder. If neither applies, parentid stays "0" and the file
+                                    // is skipped, so it is retried on a later pass once its folder
+                                    // has an id.
+                                    if (Common.GetLastFolder(Common.RemoveLastFolder(filePath)) == "Norvinix")
+                                    {
+                                        parentid = Settings.Default.folderId;
+                                    }else if (File.Exists(Common.RemoveLastFolder(filePath) + Common.folderinfo))
+                                    {
+                                        parentid = Common.GetInfo(Common.RemoveLastFolder(filePath) + Common.folderinfo);
+                                    }
+
+                                    if (parentid != "0")
+                                    {
+                                        try
+                                        {
+                                            var url = APIConstants.Files;
+                                            var filelist = APIHelper.GetNorvinixList("File", parentid);
+                                            var FileName = Common.GetLastFolder(filePath);
+                                            // The upload is skipped when the cloud folder already
+                                            // holds a file of that exact name. SingleOrDefault
+                                            // throws if the name appears more than once, and the
+                                            // empty catch below then silently skips that file.
+                                            if (filelist.Where(x => x.Name == FileName).SingleOrDefault() == null)
+                                            {
+                                                var response = APIHelper.PostAPI(parentid, filePath);
+                                                dynamic responseData = JsonConvert.DeserializeObject(response);
+                                                if (responseData != null && responseData.id != null)
+                                                {
+                                                    string FileId = Convert.ToString(responseData.id);
+                                                    DataAccess.DataBase db = new DataAccess.DataBase();
+                                                    // The file id is stored locally with its folder
+                                                    // path, not the full path, so the record is keyed by
+                                                    // folder plus name.
+                                                    db.SaveFile(new DataAccess.Model.FileInformation() { FileId = FileId, FileName = FileName, FilePath = Common.RemoveLastFolder(filePath) });
+                                                }
+                                            }
+                                        }
+                                        catch (Exception)
+                                        {
+
+                                        }
+                                    }
+                                }
+                                catch (Exception ex)
+                                {
+                                    VeldefenSyncingLog.ErrorLog(Common.GetExceptionDetails(ex));
+                                }
+                            }
+                        }
+
+                        // The sync time is saved after every section, so a pass that fails partway
+                        // still records progress up to the last finished section.
+                        Settings.Default.lastSyncedTime = DateTime.Now;
+                        Settings.Default.Save();
+                    }
+
+                    // This runs once per account after its sections. Section folders are matched
+                    // by name against the cloud section names already passed through ReplaceChars.
+                    ManageUnwanted(action, RemovalType.Section, sectionList.Select(x => x.sectionName).ToList(), account.accountName, account.accountId, account.isPartialAccount);
+                }
+
+                // Account folders are handled last, once every section has been processed, and
+                // they are matched by full path as returned by FolderExist.
+                ManageUnwanted(action, RemovalType.Account, accountList.Select(x => x.accountId).ToList());
+                GC.Collect();
+                Global.IsOffileCheckDone = true;
+                return 1;
+            }
+            catch (Exception ex)
+            {
+                VeldefenSyncingLog.ErrorLog(Common.GetExceptionDetails(ex));
+                return 0;
+            }
+        }
+
+        [AuthorInfo(message = "Accounts & Sections | Upload & Remove while idlesync is being executed")]
+        private static int ManageUnwanted(ActionToPerform action, RemovalType removalType, List<string> args, string args1 = "", string idAccount = "", bool isPartialAccount = false)
+        {
+            try
+            {
+                if (removalType == RemovalType.Account)
+                {
+                    string rootfolder = Path.Combine(Common.GetWorkingDirectory(), "Norvinix");
+                    List<string> lstCloudAccount = Directory.GetDirectories(rootfolder, "*", SearchOption.TopDirectoryOnly).ToList();
+                    List<string> lstFilesAccount = Directory.GetFiles(rootfolder, "*", SearchOption.TopDirectoryOnly).Where(name => !name.Contains("$norvinixInfo.ini") && !name.Contains("desktop.ini")).ToList();
+                    List<string> accountPath = new List<string>();
+                    foreach (var account in args)
+                    {
+                        accountPath.Add(Common.FolderExist(account, true));
+                    }
+                    // An account whose path FolderExist reports as "NA" adds "NA" to the list,
+                    // which matches no folder. Every top-level folder not mapped to a current
+                    // cloud account is removed.
+                    var accountifoFoldersToAct = lstCloudAccount.Where(item => !accountPath.Contains(item));
+
+                    // Every loose file at the Norvinix root other than the marker files is deleted
+                    // on a Remove pass, with no age check.
+                    foreach (var fz in lstFilesAccount)
+                    {
+                        FileInfo info = new FileInfo(fz);
+
+                        if (action == ActionToPerform.Remove)
+                        {
+                            Common.Delete(fz.ToString());
+                        }
+                    }
+
+                    foreach (var fd in accountifoFoldersToAct)
+                    {
+                        DirectoryInfo info = new DirectoryInfo(fd);
+                        if (action == ActionToPerform.Remove)
+                        {
+                            lock (_lock)
+                            {
+                                string fullname;
+
+                                fullname = fd.ToString();
+                                if (!Global.Contains(fullname, WatcherChangeTypes.Deleted))
+                                {
+                                    Global.ChangesCollections.Add(new ChangesCollection()
+                                    {
+                                        FullName = fullname,
+                                        Name = Common.GetLastFolder(fd.ToString()),
+                                        Type = WatcherChangeTypes.Deleted,
+                                        isFile = false,
+                                        isProcessable = false
+                                    });
+                                }
+                                Directory.Delete(fd.ToString(), true);
+                            }
+                        }
+                    }
+                }
+                if (removalType == RemovalType.Section)
+                {
+                    string path = Common.GetWorkingDirectory();
+                    string accountPath = Common.FolderExist(idAccount, true);
+                    path = accountPath == "NA" ? Path.Combine(path, @"Norvinix\" + args1) : accountPath;
+                    List<string> lstCloudSection = Directory.GetDirectories(path, "*", SearchOption.TopDirectoryOnly).ToList();
+                    List<string> lstFilesSection = Directory.GetFiles(path, "*", SearchOption.TopDirectoryOnly).Where(name => !name.Contains("$norvinixInfo.ini") && !name.Contains("desktop.ini")).ToList();
+                    var sectionFoldersToAct = lstCloudSection.Where(item => !args.Contains(Common.GetLastFolder(item)));
+                    // Loose files at the account level are only removed for full accounts. In a
+                    // partial account they may belong to a section that is mapped to the account
+                    // folder itself.
+                    if (!isPartialAccount)
+                    {
+                        foreach (var fz in lstFilesSection)
+                        {
+                            FileInfo info = new FileInfo(fz);
+
+                            if (action == ActionToPerform.Remove)
+                            {
+                                Common.Delete(fz.ToString());
+                            }
+                        }
+                    }
+                    foreach (var fd in sectionFoldersToAct)
+                    {
+                        DirectoryInfo info = new DirectoryInfo(fd);
+
+                        if (action == ActionToPerform.Remove)
+                        {
+                            lock (_lock)
+                            {
+                                string fullname;
+                                fullname = fd.ToString();
+                                if (!Global.Contains(fullname, WatcherChangeTypes.Deleted))
+                                {
+                                    Global.ChangesCollections.Add(new ChangesCollection()
+                                    {
+                                        FullName = fullname,
+                                        Name = Common.GetLastFolder(fd.ToString()),
+                                        Type = WatcherChangeTypes.Deleted,
+                                        isFile = false,
+                                        isProcessable = false
+                                    });
+                                }
+                                Directory.Delete(fd.ToString(), true);
+                            }
+                        }
+                    }
+                }
+
+                return 1;
+            }
+            catch (Exception ex)
+            {
+                VeldefenSyncingLog.ErrorLog(Common.GetExceptionDetails(ex));
+                return 0;
+            }
+        }
+
+        public enum ActionToPerform
+        {
+            Remove,
+            Upload
+        }
+
+        enum RemovalType
+        {
+            Account,
+            Section,
+            Folder
+        }
+
+
+    }
+
+
+}
