@@ -32,6 +32,8 @@ namespace IxneTra
                 // An empty folder list throws here, and the catch below only logs it, so nothing
                 // is synced.
                 first_folder_id = obj[0].id;
+                Properties.Settings.Default.folderId = first_folder_id;
+                Properties.Settings.Default.Save();
                 foreach (var folder in obj)
                 {
                     string folderName = Convert.ToString(folder.name);

@@ -34,7 +34,7 @@ namespace IxneTra
                     url = APIConstants.Folders + folderid;
                 }
 
-                client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", Settings.Default.authkey);
+                client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", Properties.Settings.Default.authkey);
                 HttpResponseMessage response = client.GetAsync(url).Result;
                 if (CheckTokenValidity(ref response))
                     return;
@@ -53,15 +53,15 @@ namespace IxneTra
                         string tempFolderName = Convert.ToString(item["name"]);
                         var option = JsonConvert.DeserializeObject(Convert.ToString(item["permissions"]));
                         bool canDowload = option != null && option.canDownload != null ? option.canDownload : true;
-                        SyncFolder(tempFolderId, tempFolderName, section, TempaccountName2, accountId, canDowload);
-                        foreach (var fileItem in dynObj["files"])
-                        {
-                            int fileid = fileItem["id"];
-                            string filename = Convert.ToString(fileItem["name"]);
-                            var fileoption = JsonConvert.DeserializeObject(Convert.ToString(fileItem["permissions"]));
-                            bool filecanDowload = fileoption != null && fileoption.canDownload != null ? fileoption.canDownload : true;
-                            SyncFile(fileid, filename, section, TempaccountName2, accountId, filecanDowload);
-                        }
+                        SyncFolder(tempFolderId, tempFolderName, section, TempaccountName2, accountId.ToString(), canDowload);
+                    }
+                    foreach (var fileItem in dynObj["files"])
+                    {
+                        int fileid = fileItem["id"];
+                        string filename = Convert.ToString(fileItem["name"]);
+                        var fileoption = JsonConvert.DeserializeObject(Convert.ToString(fileItem["permissions"]));
+                        bool filecanDowload = fileoption != null && fileoption.canDownload != null ? fileoption.canDownload : true;
+                        SyncFile(fileid, filename, section, TempaccountName2, accountId.ToString(), filecanDowload);
                     }
                     currentPath = Common.RemoveLastFolderFromString(currentPath);
                 }
@@ -76,7 +76,7 @@ namespace IxneTra
                         var fileoption = JsonConvert.DeserializeObject(Convert.ToString(item["permissions"]));
                         bool fileDownload = fileoption != null && fileoption.canDownload != null ? fileoption.canDownload : true;
 
-                        SyncFile(fileid, filename, section, TempaccountName2, accountId, fileDownload);
+                        SyncFile(fileid, filename, section, TempaccountName2, accountId.ToString(), fileDownload);
                     }
                     string pathcur = Path.Combine(Path.Combine(Common.GetWorkingDirectory(), "Norvinix\\" + TempaccountName2), section) + "/" + currentPath;
                     if (Directory.Exists(pathcur))

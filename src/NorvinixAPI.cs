@@ -57,10 +57,7 @@ namespace IxneTra
                         // as a local deletion.
                         lock (_lock)
                         {
-                            // This path leaves out the current folder segment, unlike the
-                            // existence check above, so it only names the same file when
-                            // currentPath is empty.
-                            string fPath = Path.Combine(createFolder, section) + "/" + Name;
+                            string fPath = Path.Combine(createFolder, section) + "/" + path + "/" + Name;
                             if (!Global.Contains(fPath, WatcherChangeTypes.Deleted))
                                 Global.ChangesCollections.Add(new ChangesCollection
                                 {
@@ -70,7 +67,7 @@ namespace IxneTra
                                     isFile = true,
                                     isProcessable = false
                                 });
-                            File.Delete(Path.Combine(createFolder, section) + "/" + Name);
+                            File.Delete(fPath);
                         }
                     }
                 }
@@ -131,8 +128,9 @@ namespace IxneTra
                             if (!string.IsNullOrEmpty(path))
                             {
                                 // path is appended without a separator, so it is expected to begin
-                                // with "/"; that leading slash becomes "\\" here.
-                                filePath += path.Replace("/", "\\");
+                                // with "/"; its slashes become the system's separator, as in the
+                                // paths the folder watcher reports.
+                                filePath += path.Replace('/', Path.DirectorySeparatorChar);
                             }
                             dataBase.SaveFile(new FileInformation
                             {

@@ -19,7 +19,7 @@ namespace IxneTra
         {
             // Returns 0 when sync is off or on any unhandled error, 2 when the cloud has no
             // accounts, and 1 after a full pass. With no accounts, nothing local is deleted.
-            if (Settings.Default.autometicSync == false) return 0;
+            if (Properties.Settings.Default.autometicSync == false) return 0;
 
             try
             {
@@ -157,7 +157,7 @@ namespace IxneTra
                                         }
                                         else
                                         {
-                                            APIHelper.PostAPI(APIConstants.Folder, new { parentResourceId = Settings.Default.folderId, folderName = Common.GetLastFolder(folderPath) });
+                                            APIHelper.PostAPI(APIConstants.Folder, new { parentResourceId = Properties.Settings.Default.folderId, folderName = Common.GetLastFolder(folderPath) });
 
                                         }
                                     }
@@ -173,7 +173,7 @@ namespace IxneTra
                                         }
                                         else
                                         {
-                                            parentid = Settings.Default.folderId;
+                                            parentid = Properties.Settings.Default.folderId;
                                         }
                                         string data = APIHelper.PostAPI(APIConstants.Folder, new { parentResourceId = parentid, folderName = Common.GetLastFolder(folderPath) });
                                         dynamic responseData = JsonConvert.DeserializeObject(data);
@@ -220,7 +220,7 @@ namespace IxneTra
                                     // has an id.
                                     if (Common.GetLastFolder(Common.RemoveLastFolder(filePath)) == "Norvinix")
                                     {
-                                        parentid = Settings.Default.folderId;
+                                        parentid = Properties.Settings.Default.folderId;
                                     }else if (File.Exists(Common.RemoveLastFolder(filePath) + Common.folderinfo))
                                     {
                                         parentid = Common.GetInfo(Common.RemoveLastFolder(filePath) + Common.folderinfo);
@@ -267,8 +267,8 @@ namespace IxneTra
 
                         // The sync time is saved after every section, so a pass that fails partway
                         // still records progress up to the last finished section.
-                        Settings.Default.lastSyncedTime = DateTime.Now;
-                        Settings.Default.Save();
+                        Properties.Settings.Default.lastSyncedTime = DateTime.Now;
+                        Properties.Settings.Default.Save();
                     }
 
                     // This runs once per account after its sections. Section folders are matched
@@ -405,6 +405,147 @@ namespace IxneTra
                 VeldefenSyncingLog.ErrorLog(Common.GetExceptionDetails(ex));
                 return 0;
             }
+        }
+
+        [AuthorInfo(message = "Sends the local changes queued in Global.ChangesCollections, in order")]
+        public static void ProcessChanges()
+        {
+            if (Global.isSyncing || !Global.isSyncingEnabled || !Global.isUserLogin) return;
+            Global.isSyncing = true;
+            try
+            {
+                while (Global.isSyncingEnabled && Global.isUserLogin)
+                {
+                    ChangesCollection change;
+                    lock (_lock)
+                    {
+                        if (Global.ChangesCollections.Count == 0) break;
+                        change = Global.ChangesCollections[0];
+                        Global.ChangesCollections.RemoveAt(0);
+                    }
+                    // The client's own writes are queued not processable, so they are dropped here
+                    // and never sent back.
+                    if (change != null && change.isProcessable)
+                    {
+                        SendChange(change);
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                VeldefenSyncingLog.ErrorLog(Common.GetExceptionDetails(ex));
+            }
+            finally
+            {
+                Global.isSyncing = false;
+            }
+        }
+
+        private static void SendChange(ChangesCollection change)
+        {
+            try
+            {
+                string path = change.FullName;
+                string parentFolder = Common.RemoveLastFolder(path);
+                string parentId = GetParentId(parentFolder);
+                DataAccess.DataBase db = new DataAccess.DataBase();
+                if (change.Type == WatcherChangeTypes.Created && !change.isFile)
+                {
+                    if (parentId == "0" || !Directory.Exists(path)) return;
+                    string data = APIHelper.PostAPI(APIConstants.Folder, new { parentResourceId = parentId, folderName = Common.GetLastFolder(path) });
+                    dynamic responseData = JsonConvert.DeserializeObject(data);
+                    if (data.Contains("id"))
+                    {
+                        Common.SaveInfo(Convert.ToString(responseData["id"]), path);
+                    }
+                }
+                else if (change.Type == WatcherChangeTypes.Created)
+                {
+                    // A file still being written is waited for, for at most a minute.
+                    for (int i = 0; i < 60 && File.Exists(path) && !Common.IsFileReady(path); i++)
+                        System.Threading.Thread.Sleep(1000);
+                    if (parentId == "0" || !File.Exists(path) || !string.IsNullOrEmpty(db.GetIDFile(parentFolder, Common.GetLastFolder(path)).FileId)) return;
+                    string response = APIHelper.PostAPI(parentId, path);
+                    if (response == "NA") return;
+                    dynamic responseData = JsonConvert.DeserializeObject(response);
+                    if (responseData != null && responseData.id != null)
+                    {
+                        db.SaveFile(new DataAccess.Model.FileInformation() { FileId = Convert.ToString(responseData.id), FileName = Common.GetLastFolder(path), FilePath = parentFolder });
+                    }
+                }
+                else if (change.Type == WatcherChangeTypes.Changed && change.isFile)
+                {
+                    string fileId = db.GetIDFile(parentFolder, Common.GetLastFolder(path)).FileId;
+                    if (!string.IsNullOrEmpty(fileId) && Common.IsFileReady(path))
+                        APIHelper.PostFileUpdateAPI(APIConstants.Files, fileId, path);
+                }
+                else if (change.Type == WatcherChangeTypes.Renamed && change.Name != change.RenameOldName)
+                {
+                    if (change.isFile)
+                    {
+                        string fileId = db.GetIDFile(parentFolder, change.RenameOldName).FileId;
+                        if (string.IsNullOrEmpty(fileId)) return;
+                        APIHelper.PutAPI(APIConstants.Files + fileId, new { name = change.Name });
+                        db.RenameFile(fileId, change.Name);
+                    }
+                    else if (File.Exists(path + Common.folderinfo))
+                    {
+                        APIHelper.PutAPI(APIConstants.Folders + Common.GetInfo(path + Common.folderinfo), new { name = change.Name });
+                        db.ChangePath(Path.Combine(parentFolder, change.RenameOldName), path);
+                    }
+                }
+                else if (change.Type == WatcherChangeTypes.All && change.isMove)
+                {
+                    if (parentId == "0") return;
+                    if (change.isFile)
+                    {
+                        string fileId = db.GetIDFile(Common.RemoveLastFolder(change.RenameOldName), change.Name).FileId;
+                        if (string.IsNullOrEmpty(fileId)) return;
+                        APIHelper.PutAPI(APIConstants.Files + fileId, new { folderId = parentId });
+                        db.ChangePathFile(fileId, parentFolder);
+                    }
+                    else if (File.Exists(path + Common.folderinfo))
+                    {
+                        APIHelper.PutAPI(APIConstants.Folders + Common.GetInfo(path + Common.folderinfo), new { parentResourceId = parentId });
+                        db.ChangePath(change.RenameOldName, path);
+                    }
+                }
+                else if (change.Type == WatcherChangeTypes.Deleted)
+                {
+                    if (change.isFile)
+                    {
+                        string fileId = db.GetIDFile(parentFolder, change.Name).FileId;
+                        if (string.IsNullOrEmpty(fileId)) return;
+                        APIHelper.DeleteAPI(APIConstants.Files + fileId);
+                        db.DeleteFile(fileId);
+                    }
+                    else if (parentId != "0")
+                    {
+                        // The folder took its marker with it, so its id is looked up by name in
+                        // the parent's cloud folder.
+                        var folder = APIHelper.GetNorvinixList("Folder", parentId).FirstOrDefault(x => Common.ReplaceChars(x.Name) == change.Name);
+                        if (folder != null)
+                            APIHelper.DeleteAPI(APIConstants.Folders + folder.id);
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                VeldefenSyncingLog.ErrorLog(Common.GetExceptionDetails(ex));
+            }
+        }
+
+        /// <summary>
+        /// The id of a local folder from its marker, as IdleSync finds it: folderId for the
+        /// Norvinix folder itself, "0" for a folder without a marker.
+        /// </summary>
+        private static string GetParentId(string folderPath)
+        {
+            if (Common.GetLastFolder(folderPath) == "Norvinix")
+                return Properties.Settings.Default.folderId;
+            if (File.Exists(folderPath + Common.folderinfo))
+                return Common.GetInfo(folderPath + Common.folderinfo);
+            return "0";
         }
 
         public enum ActionToPerform

@@ -75,7 +75,7 @@ namespace IxneTra
                     DataBase dataBase = new DataBase();
                     // Stored paths are updated after the move so later lookups resolve to the new
                     // location.
-                    dataBase.ChangePath(TempPath, Common.RemoveLastFolder(TempPath) + "\\" + AffectableName);
+                    dataBase.ChangePath(TempPath, System.IO.Path.Combine(Common.RemoveLastFolder(TempPath), AffectableName));
                 }
             }
             if (syncOption == SyncOption.folderSubfolderNew && !String.IsNullOrEmpty(EntityId))
@@ -207,6 +207,7 @@ namespace IxneTra
                         && (System.IO.File.Exists(SourcePath) && !File.Exists(DestinationPath)))
                     {
                         System.IO.File.Move(SourcePath, DestinationPath);
+                        new DataBase().ChangePathFile(EntityId, TempDestinationPath);
                     }
                 }
             }
@@ -226,9 +227,7 @@ namespace IxneTra
                     {
                         System.IO.Directory.Move(System.IO.Path.Combine(TempSourcePath, TargetDirectory), System.IO.Path.Combine(TempDestinationPath, TargetDirectory));
                         DataBase dataBase = new DataBase();
-                        // Passes the parent paths rather than the moved folder's own paths, so the
-                        // stored paths are rewritten from one parent to the other.
-                        dataBase.ChangePath(TempSourcePath, TempDestinationPath);
+                        dataBase.ChangePath(System.IO.Path.Combine(TempSourcePath, TargetDirectory), System.IO.Path.Combine(TempDestinationPath, TargetDirectory));
                     }
                 }
             }
@@ -318,9 +317,7 @@ namespace IxneTra
                         output.Close();
                         lock (_lock)
                         {
-                            // The check uses the folder path while the entry added uses the file
-                            // path, so one entry is added per download.
-                            if (!Global.Contains(pathToStore, System.IO.WatcherChangeTypes.All))
+                            if (!Global.Contains(System.IO.Path.Combine(pathToStore, fileName), System.IO.WatcherChangeTypes.All))
                             {
                                 Global.ChangesCollections.Add(new ChangesCollection() { FullName = System.IO.Path.Combine(pathToStore, fileName), Name = Common.GetLastFolder(fileName), Type = System.IO.WatcherChangeTypes.Renamed, isFile = true, isProcessable = false });
                             }

@@ -16,6 +16,16 @@ namespace IxneTra
         /// Each entry is wrapped between two separator lines so that entries spanning several lines
         /// can be told apart in the file.
         /// </summary>
+        /// <summary>
+        /// log4net is configured from the program's config file on first use, once the working
+        /// folder that its file names start with is known.
+        /// </summary>
+        static VeldefenSyncingLog()
+        {
+            log4net.GlobalContext.Properties["logPath"] = Common.GetWorkingDirectory();
+            log4net.Config.XmlConfigurator.Configure();
+        }
+
         private static readonly string sLineAppender = "====================================================================================";
         public static void ErrorLog(string error)
         {

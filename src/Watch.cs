@@ -151,7 +151,7 @@ namespace IxneTra
                             {
                                 // The move is stored with Type All and the old path in
                                 // RenameOldName.
-                                if (!(Global.Contains(fileSystemDeleteAction.FullPath, e.FullPath, true)))
+                                if (!(Global.Contains(e.FullPath, fileSystemDeleteAction.FullPath, true)))
                                 {
                                     Global.ChangesCollections.Add(new ChangesCollection()
                                     {

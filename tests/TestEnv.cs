@@ -1,0 +1,40 @@
+using System;
+using System.IO;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace IxneTra.Tests
+{
+    /// <summary>
+    /// Places the program's working directory (the Norvinix folder, logs, datastore.db) in a new
+    /// temporary folder for this test run, and puts stubs/ first on PATH.
+    /// </summary>
+    public static class TestEnv
+    {
+        public static readonly string WorkingDirectory;
+        public static readonly string Repository = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", ".."));
+
+        static TestEnv()
+        {
+            string root = Path.Combine(Path.GetTempPath(), "ixnetra-tests-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(Path.Combine(root, "a", "b"));
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(root, "a", "b"));
+            Environment.SetEnvironmentVariable("PATH", Path.Combine(Repository, "stubs") + Path.PathSeparator + Environment.GetEnvironmentVariable("PATH"));
+            WorkingDirectory = Common.GetWorkingDirectory();
+            Directory.SetCurrentDirectory(WorkingDirectory);
+        }
+
+        public static string Norvinix => Path.Combine(WorkingDirectory, "Norvinix");
+
+        /// <summary>
+        /// An empty folder under Norvinix, for one test.
+        /// </summary>
+        public static string NewFolder(string name)
+        {
+            string path = Path.Combine(Norvinix, name + "-" + Guid.NewGuid().ToString("N").Substring(0, 6));
+            Directory.CreateDirectory(path);
+            return path;
+        }
+    }
+}
