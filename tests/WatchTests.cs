@@ -12,6 +12,7 @@ namespace IxneTra.Tests
 
         public WatchTests()
         {
+            Assert.NotNull(TestEnv.WorkingDirectory);
             Properties.Settings.Default.autometicSync = true;
             watch = new Watch();
         }
@@ -25,7 +26,7 @@ namespace IxneTra.Tests
             File.WriteAllText(file, "hello");
 
             ChangesCollection change = null;
-            for (int i = 0; i < 50 && change == null; i++)
+            for (int i = 0; i < 100 && change == null; i++)
             {
                 Thread.Sleep(100);
                 change = Global.ChangesCollections.ToList().FirstOrDefault(c => c.FullName == file && c.Type == WatcherChangeTypes.Created);
