@@ -74,7 +74,7 @@ namespace IxneTra
         #endregion
 
         private System.Windows.Forms.PictureBox pictureLogo;
-        private System.Windows.Forms.Button btnLogin;
-        private System.Windows.Forms.Label lblStatus;
+        internal System.Windows.Forms.Button btnLogin;
+        internal System.Windows.Forms.Label lblStatus;
     }
 }
