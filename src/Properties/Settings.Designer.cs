@@ -28,6 +28,14 @@ namespace IxneTra.Properties {
         /// The watcher and the sync threads save at the same time; one save at a time keeps
         /// user.config whole.
         /// </summary>
+        /// <summary>
+        /// Mono resets only the values already loaded, so they are loaded first.
+        /// </summary>
+        public new void Reset() {
+            object loaded = this["authkey"];
+            base.Reset();
+        }
+        
         public override void Save() {
             lock (saveLock) {
                 base.Save();
