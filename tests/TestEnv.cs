@@ -28,6 +28,23 @@ namespace IxneTra.Tests
         public static string Norvinix => Path.Combine(WorkingDirectory, "Norvinix");
 
         /// <summary>
+        /// Empties the Norvinix folder and the file database, for a sync from the start.
+        /// </summary>
+        public static void Clear()
+        {
+            foreach (string folder in Directory.GetDirectories(Norvinix))
+                Directory.Delete(folder, true);
+            new DataAccess.DataBase();
+            using (var connection = new System.Data.SQLite.SQLiteConnection("Data Source=datastore.db"))
+            using (var command = connection.CreateCommand())
+            {
+                connection.Open();
+                command.CommandText = "DELETE FROM FileInformation";
+                command.ExecuteNonQuery();
+            }
+        }
+
+        /// <summary>
         /// An empty folder under Norvinix, for one test.
         /// </summary>
         public static string NewFolder(string name)
