@@ -89,7 +89,7 @@ namespace IxneTra
         }
 
         /// <summary>
-        /// Runs once signed in: the first sync and the offline check go off the UI thread, then the
+        /// Runs once signed in: the offline check and the first sync go off the UI thread, then the
         /// timer polls the cloud and sends the local changes.
         /// </summary>
         private void StartSync()
@@ -106,6 +106,11 @@ namespace IxneTra
                     notifyIcon = new NotifyIcon { Icon = this.Icon, Text = "Norvinix Sync", Visible = true };
                     notifyIcon.MouseClick += notifyIcon_MouseClick;
                 }
+                // What was made while the client was not running goes up first, checked before the
+                // watcher starts (its events move lastSyncedTime on): the first full sync removes
+                // local files that the cloud does not list.
+                if (NorvinixAPI.CheckOfflineChanges() == 0)
+                    Global.IsOffileCheckDone = true;
                 if (watch == null)
                     watch = new Watch();
                 if (syncTimer == null)
@@ -121,8 +126,9 @@ namespace IxneTra
                 {
                     try
                     {
+                        for (int i = 0; i < 600 && !Global.IsOffileCheckDone; i++)
+                            Thread.Sleep(500);
                         NorvinixAPI.GetFolderId().Wait();
-                        NorvinixAPI.CheckOfflineChanges();
                     }
                     catch (Exception ex)
                     {

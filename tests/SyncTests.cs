@@ -84,15 +84,15 @@ namespace IxneTra.Tests
         [Fact]
         public void IdleSyncUploadsWhatWasCreatedOffline()
         {
-            Directory.CreateDirectory(Local("Acme/Projects/Offline"));
-            File.WriteAllText(Local("Acme/Projects/Offline/offline.txt"), "made offline");
+            Directory.CreateDirectory(Local("Acme/Finance/Offline Dir"));
+            File.WriteAllText(Local("Acme/Finance/Offline Dir/offline.txt"), "made offline");
 
             Assert.Equal(1, new SyncHelper().IdleSync(SyncHelper.ActionToPerform.Upload));
 
-            string offlineId = Common.GetInfo(Local("Acme/Projects/Offline") + Common.folderinfo);
-            Assert.Contains(APIHelper.GetNorvinixList("Folder", Common.GetInfo(Local("Acme/Projects") + Common.folderinfo)), f => f.id == offlineId);
+            string offlineId = Common.GetInfo(Local("Acme/Finance/Offline Dir") + Common.folderinfo);
+            Assert.Contains(APIHelper.GetNorvinixList("Folder", Common.GetInfo(Local("Acme/Finance") + Common.folderinfo)), f => f.id == offlineId);
             Assert.Contains(APIHelper.GetNorvinixList("File", offlineId), f => f.Name == "offline.txt");
-            Assert.False(string.IsNullOrEmpty(new DataBase().GetIDFile(Local("Acme/Projects/Offline"), "offline.txt").FileId));
+            Assert.False(string.IsNullOrEmpty(new DataBase().GetIDFile(Local("Acme/Finance/Offline Dir"), "offline.txt").FileId));
         }
 
         [Fact]
