@@ -205,9 +205,10 @@ namespace IxneTra
             {
                 string id = (string)data["id"];
                 // The server also lists the files this client uploaded; a file the database
-                // already holds is not downloaded again.
+                // already holds, and that is there, is not downloaded again.
+                var known = new DataBase().FillFileInformation(id);
                 if ((syncOption == SyncOption.folderSubfileNew || syncOption == SyncOption.folderSubfileRestore)
-                    && !string.IsNullOrEmpty(new DataBase().FillFileInformation(id).FileId))
+                    && !string.IsNullOrEmpty(known.FileId) && File.Exists(Path.Combine(known.FilePath, known.FileName)))
                     return;
                 await Synchronization.DoSync(syncOption, entityId, (string)data["name"], id);
             }
