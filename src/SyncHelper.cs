@@ -461,10 +461,11 @@ namespace IxneTra
                 }
                 else if (change.Type == WatcherChangeTypes.Created)
                 {
-                    // A file still being written is waited for, for at most a minute.
+                    // A file the database holds is the client's own download. A file still being
+                    // written is waited for, for at most a minute.
+                    if (parentId == "0" || !File.Exists(path) || !string.IsNullOrEmpty(db.GetIDFile(parentFolder, Common.GetLastFolder(path)).FileId)) return;
                     for (int i = 0; i < 60 && File.Exists(path) && !Common.IsFileReady(path); i++)
                         System.Threading.Thread.Sleep(1000);
-                    if (parentId == "0" || !File.Exists(path) || !string.IsNullOrEmpty(db.GetIDFile(parentFolder, Common.GetLastFolder(path)).FileId)) return;
                     string response = APIHelper.PostAPI(parentId, path);
                     if (response == "NA") return;
                     dynamic responseData = JsonConvert.DeserializeObject(response);
@@ -475,8 +476,10 @@ namespace IxneTra
                 }
                 else if (change.Type == WatcherChangeTypes.Changed && change.isFile)
                 {
+                    // The watcher also reports reads (last access); only a write, which leaves the
+                    // last write no older than the last access, is sent as a new version.
                     string fileId = db.GetIDFile(parentFolder, Common.GetLastFolder(path)).FileId;
-                    if (!string.IsNullOrEmpty(fileId) && Common.IsFileReady(path))
+                    if (!string.IsNullOrEmpty(fileId) && File.GetLastWriteTimeUtc(path) >= File.GetLastAccessTimeUtc(path) && Common.IsFileReady(path))
                         APIHelper.PostFileUpdateAPI(APIConstants.Files, fileId, path);
                 }
                 else if (change.Type == WatcherChangeTypes.Renamed && change.Name != change.RenameOldName)
@@ -514,9 +517,12 @@ namespace IxneTra
                 {
                     if (change.isFile)
                     {
+                        // A file the cloud no longer lists was deleted there (or with its folder);
+                        // only its row goes.
                         string fileId = db.GetIDFile(parentFolder, change.Name).FileId;
                         if (string.IsNullOrEmpty(fileId)) return;
-                        APIHelper.DeleteAPI(APIConstants.Files + fileId);
+                        if (parentId != "0" && APIHelper.GetNorvinixList("File", parentId).Any(x => x.id == fileId))
+                            APIHelper.DeleteAPI(APIConstants.Files + fileId);
                         db.DeleteFile(fileId);
                     }
                     else if (parentId != "0")
