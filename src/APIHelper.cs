@@ -582,7 +582,11 @@ namespace IxneTra
                         }
                     }
                 }
-                return request.GetResponse() as HttpWebResponse;
+                // Closed at once, its status kept: an open response holds the connection, and
+                // later requests to the host wait for it.
+                HttpWebResponse response = request.GetResponse() as HttpWebResponse;
+                response.Close();
+                return response;
             }
             catch (Exception ex)
             {

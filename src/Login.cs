@@ -126,9 +126,10 @@ namespace IxneTra
                 {
                     try
                     {
-                        for (int i = 0; i < 600 && !Global.IsOffileCheckDone; i++)
+                        for (int i = 0; i < 600 && !Global.IsOffileCheckDone && Global.isUserLogin; i++)
                             Thread.Sleep(500);
-                        NorvinixAPI.GetFolderId().Wait();
+                        if (Global.isUserLogin)
+                            NorvinixAPI.GetFolderId().Wait();
                     }
                     catch (Exception ex)
                     {

@@ -7,7 +7,8 @@ using Xunit;
 namespace IxneTra.Tests
 {
     /// <summary>
-    /// Places the program's working directory (the Norvinix folder, logs, datastore.db) in a new
+    /// Places the program's working directory (the Norvinix folder, logs, datastore.db) and its
+    /// user settings in a new
     /// temporary folder for this test run, and puts stubs/ first on PATH.
     /// </summary>
     public static class TestEnv
@@ -20,6 +21,7 @@ namespace IxneTra.Tests
             string root = Path.Combine(Path.GetTempPath(), "ixnetra-tests-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(Path.Combine(root, "a", "b"));
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(root, "a", "b"));
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(root, "a", "data"));
             Environment.SetEnvironmentVariable("PATH", Path.Combine(Repository, "stubs") + Path.PathSeparator + Environment.GetEnvironmentVariable("PATH"));
             WorkingDirectory = Common.GetWorkingDirectory();
             Directory.SetCurrentDirectory(WorkingDirectory);

@@ -196,12 +196,12 @@ async Task<IResult> Change(string kind, int id, HttpRequest req, bool delete)
 {
     var item = store.Get(id);
     if (item == null || item.Kind != kind) return Json(new { message = "Not found" }, 404);
-    if (delete) { store.Delete(item); return Results.NoContent(); }
+    if (delete) { store.Delete(item); return Json(new { id }); }
     var body = JsonNode.Parse(await new StreamReader(req.Body).ReadToEndAsync());
     if (body["name"] != null) store.Rename(item, body["name"].ToString());
     var target = body["folderId"] ?? body["parentResourceId"];
     if (target != null && store.Get(int.Parse(target.ToString())) is Item t && t.Kind != "file") store.Move(item, t);
-    return Results.NoContent();
+    return Json(new { id = item.Id, name = item.Name, parentId = item.ParentId });
 }
 app.MapPut("/api/files/{id:int}", (int id, HttpRequest req) => Change("file", id, req, false));
 app.MapPut("/api/folders/{id:int}", (int id, HttpRequest req) => Change("folder", id, req, false));
