@@ -414,7 +414,9 @@ namespace IxneTra
             Global.isSyncing = true;
             try
             {
-                while (Global.isSyncingEnabled && Global.isUserLogin)
+                // The entries queued by now; what the watcher adds meanwhile waits for the next run.
+                int count = Global.ChangesCollections.Count;
+                while (count-- > 0 && Global.isSyncingEnabled && Global.isUserLogin)
                 {
                     ChangesCollection change;
                     lock (_lock)
@@ -509,7 +511,10 @@ namespace IxneTra
                     }
                     else if (File.Exists(path + Common.folderinfo))
                     {
-                        APIHelper.PutAPI(APIConstants.Folders + Common.GetInfo(path + Common.folderinfo), new { parentResourceId = parentId });
+                        // A folder the cloud already lists there was moved by the client itself.
+                        string folderId = Common.GetInfo(path + Common.folderinfo);
+                        if (APIHelper.GetNorvinixList("Folder", parentId).Any(x => x.id == folderId)) return;
+                        APIHelper.PutAPI(APIConstants.Folders + folderId, new { parentResourceId = parentId });
                         db.ChangePath(change.RenameOldName, path);
                     }
                 }

@@ -61,13 +61,14 @@ namespace IxneTra
         {
             try
             {
-                // The held deletion is cleared even when the path is already queued, so it is
-                // never queued twice.
+                // The held deletion is cleared even when the path is already queued as deleted, so
+                // it is never queued twice; other entries of the path (a watcher may report a
+                // change just before the delete) do not hide it.
                 if (fileSystemDeleteAction != null)
                 {
                     lock (_lock)
                     {
-                        if (!(Global.Contains(fileSystemDeleteAction.FullPath)))
+                        if (!(Global.Contains(fileSystemDeleteAction.FullPath, WatcherChangeTypes.Deleted)))
                         {
                             Global.ChangesCollections.Add(new ChangesCollection()
                             {
@@ -174,7 +175,7 @@ namespace IxneTra
                         {
                             lock (_lock)
                             {
-                                if (!(Global.Contains(fileSystemDeleteAction.FullPath)))
+                                if (!(Global.Contains(fileSystemDeleteAction.FullPath, WatcherChangeTypes.Deleted)))
                                 {
                                     Global.ChangesCollections.Add(new ChangesCollection()
                                     {
@@ -199,7 +200,7 @@ namespace IxneTra
                         {
                             lock (_lock)
                             {
-                                if (!(Global.Contains(fileSystemDeleteAction.FullPath)))
+                                if (!(Global.Contains(fileSystemDeleteAction.FullPath, WatcherChangeTypes.Deleted)))
                                 {
                                     Global.ChangesCollections.Add(new ChangesCollection()
                                     {
@@ -352,7 +353,23 @@ namespace IxneTra
 
                         lock (_lock)
                         {
-                            if (!Global.Contains(e.FullPath, e.ChangeType))
+                            // Some watchers (Mono's) report a move between folders as a rename; it
+                            // is queued as the move it is, with the old path.
+                            if (Common.RemoveLastFolder(e.OldFullPath) != Common.RemoveLastFolder(e.FullPath))
+                            {
+                                if (!Global.Contains(e.FullPath, e.OldFullPath, true))
+                                    Global.ChangesCollections.Add(new ChangesCollection()
+                                    {
+                                        FullName = e.FullPath,
+                                        RenameOldName = e.OldFullPath,
+                                        Name = Common.GetLastFolder(e.Name),
+                                        Type = WatcherChangeTypes.All,
+                                        isFile = isFile,
+                                        isMove = true,
+                                        isProcessable = true
+                                    });
+                            }
+                            else if (!Global.Contains(e.FullPath, e.ChangeType))
                             {
                                 Global.ChangesCollections.Add(new ChangesCollection()
                                 {

@@ -34,7 +34,7 @@ namespace IxneTra.Tests
             };
 
             Assert.True(Global.ContainsPath(root + "/Acc/New/Sub/f.txt"));
-            Assert.Equal(1, Global.GetIndexToInsert(root + "/Acc/New/Sub/f.txt"));
+            Assert.Equal(root + "/Acc/New", Global.ChangesCollections[Global.GetIndexToInsert(root + "/Acc/New/Sub/f.txt")].FullName);
             Assert.False(Global.ContainsPath(root + "/Acc/Old/f.txt"));
             Assert.Equal(-1, Global.GetIndexToInsert(root + "/Acc/Old/f.txt"));
         }

@@ -52,14 +52,16 @@ namespace IxneTra.Tests
         }
 
         /// <summary>
-        /// Pumps the window messages until the condition holds or the time is up.
+        /// Waits until the condition holds or the time is up, pumping the window messages when
+        /// a window is under test.
         /// </summary>
-        public static bool WaitFor(Func<bool> condition, int seconds = 20)
+        public static bool WaitFor(Func<bool> condition, int seconds = 20, bool pump = true)
         {
             DateTime end = DateTime.Now.AddSeconds(seconds);
             while (!condition() && DateTime.Now < end)
             {
-                Application.DoEvents();
+                if (pump)
+                    Application.DoEvents();
                 Thread.Sleep(50);
             }
             return condition();

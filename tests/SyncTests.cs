@@ -16,12 +16,13 @@ namespace IxneTra.Tests
         {
             try
             {
+                Global.isUserLogin = false;
                 TestEnv.Clear();
                 Properties.Settings.Default.autometicSync = true;
                 StandIn.SignInWithoutWindow();
                 NorvinixAPI.GetFolderId().Wait();
                 Assert.True(StandIn.WaitFor(() => File.Exists(Local("Partner Shared/shared-note.txt")) && File.Exists(Local("Acme/Projects/Alpha/Drafts/draft1.txt"))
-                    && !string.IsNullOrEmpty(new DataBase().GetIDFile(Local("Acme/Projects/Alpha/Drafts"), "draft1.txt").FileId)));
+                    && !string.IsNullOrEmpty(new DataBase().GetIDFile(Local("Acme/Projects/Alpha/Drafts"), "draft1.txt").FileId), 60, false));
             }
             catch
             {

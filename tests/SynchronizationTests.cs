@@ -21,7 +21,7 @@ namespace IxneTra.Tests
             string child = Path.Combine(parent, "Child");
             Assert.True(Directory.Exists(child));
             Assert.Equal("7102", Common.GetInfo(child + Common.folderinfo));
-            Assert.Contains(Global.ChangesCollections, c => c.Type == WatcherChangeTypes.Created && !c.isProcessable);
+            Assert.Contains(Global.ChangesCollections.ToArray(), c => c.Type == WatcherChangeTypes.Created && !c.isProcessable);
 
             Synchronization.DoSync(SyncOption.folderName, "7102", "Renamed", "7102").Wait();
             Assert.False(Directory.Exists(child));

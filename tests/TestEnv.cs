@@ -29,6 +29,26 @@ namespace IxneTra.Tests
 
         public static string Norvinix => Path.Combine(WorkingDirectory, "Norvinix");
 
+        private static Watch watch;
+
+        /// <summary>
+        /// One folder watcher for the tests that need one, as the program has one.
+        /// </summary>
+        public static void StartWatch()
+        {
+            if (watch == null)
+                watch = new Watch();
+        }
+
+        public static Watch Watch
+        {
+            get
+            {
+                StartWatch();
+                return watch;
+            }
+        }
+
         /// <summary>
         /// Empties the Norvinix folder and the file database, for a sync from the start.
         /// </summary>

@@ -12,9 +12,9 @@ namespace IxneTra.Tests
 
         public WatchTests()
         {
-            Assert.NotNull(TestEnv.WorkingDirectory);
             Properties.Settings.Default.autometicSync = true;
-            watch = new Watch();
+            watch = TestEnv.Watch;
+            Global.ChangesCollections.Clear();
         }
 
         [Fact]

@@ -32,8 +32,10 @@ namespace IxneTra.Properties {
         /// Mono resets only the values already loaded, so they are loaded first.
         /// </summary>
         public new void Reset() {
-            object loaded = this["authkey"];
-            base.Reset();
+            lock (saveLock) {
+                object loaded = this["authkey"];
+                base.Reset();
+            }
         }
         
         public override void Save() {
