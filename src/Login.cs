@@ -16,7 +16,7 @@ namespace IxneTra
         /// One tray icon, watcher and timer for the whole process; a sign-in after a logout reuses
         /// them.
         /// </summary>
-        private static NotifyIcon notifyIcon;
+        internal static NotifyIcon notifyIcon;
         private static Watch watch;
         private static System.Windows.Forms.Timer syncTimer;
         private static int syncTicks = 0;

@@ -81,7 +81,8 @@ namespace IxneTra
                     string pathcur = Path.Combine(Path.Combine(Common.GetWorkingDirectory(), "Norvinix\\" + TempaccountName2), section) + "/" + currentPath;
                     if (Directory.Exists(pathcur))
                     {
-                        foreach (string item in (Directory.GetFiles(pathcur).ToList()).Where(x => !x.EndsWith(".ini")))
+                        // A ".tmp" file is a download of SyncFile still being written.
+                        foreach (string item in (Directory.GetFiles(pathcur).ToList()).Where(x => !x.EndsWith(".ini") && !x.EndsWith(".tmp")))
                         {
                             var canDowload = true;
                             FileInfo file = new FileInfo(item);

@@ -185,7 +185,8 @@ namespace IxneTra
         private void exitToolStripMenuItem_Click(object sender, EventArgs e)
         {
             // Environment.Exit ends the process even if foreground threads are still running after
-            // the forms close.
+            // the forms close. The tray icon goes first: left to its finalizer, Mono's exit can hang.
+            Login.notifyIcon?.Dispose();
             System.Windows.Forms.Application.Exit();
             Environment.Exit(0);
         }
@@ -302,8 +303,9 @@ namespace IxneTra
                 var cell = this.grdRecentFiles.Rows[e.RowIndex].Cells[0] as DataGridViewImageCell;
                 var obj = Properties.Resources.ResourceManager.GetObject(Common.GetExtension(str), Properties.Resources.Culture);
                 // With no resource for the extension, the default icon set in colorOnAtlernative
-                // stays.
-                if (obj != null)
+                // stays. The icon is set once per row (Zoom marks it): each new value repaints the
+                // row, which formats it again.
+                if (obj != null && cell.ImageLayout != DataGridViewImageCellLayout.Zoom)
                 {
                     cell.Value = (System.Drawing.Image)obj;
                     cell.ImageLayout = DataGridViewImageCellLayout.Zoom;

@@ -7,8 +7,9 @@ cd "$(dirname "$0")/.."
 dotnet build stubs/NorvinixServer && dotnet build tests || exit 1
 export MONO_IOMAP=all
 status=0
-for filter in "FullyQualifiedName!~LoginTests&FullyQualifiedName!~SyncTests&FullyQualifiedName!~AuditTests&FullyQualifiedName!~ProcessorTests" \
-    "FullyQualifiedName~LoginTests" "FullyQualifiedName~SyncTests" "FullyQualifiedName~AuditTests" "FullyQualifiedName~ProcessorTests"; do
+for filter in "FullyQualifiedName!~LoginTests&FullyQualifiedName!~SyncTests&FullyQualifiedName!~AuditTests&FullyQualifiedName!~ProcessorTests&FullyQualifiedName!~SettingsTests" \
+    "FullyQualifiedName~LoginTests" "FullyQualifiedName~SyncTests" "FullyQualifiedName~AuditTests" "FullyQualifiedName~ProcessorTests" \
+    "FullyQualifiedName~SettingsTests"; do
   xvfb-run -a dotnet test tests --no-build --filter "$filter" || status=1
 done
 exit $status

@@ -50,6 +50,8 @@ namespace AutoUpdaterDotNET
             {
                 webClient.DownloadFile(url, file);
             }
+            // A download has no execute permission here; it is given one before the start.
+            Process.Start("chmod", "+x \"" + file + "\"").WaitForExit();
             Process process = Process.Start(new ProcessStartInfo(file) { UseShellExecute = false });
             if (Synchronous)
                 process.WaitForExit();

@@ -1,0 +1,95 @@
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using IxneTra.DataAccess;
+using Xunit;
+
+namespace IxneTra.Tests
+{
+    /// <summary>
+    /// The tray popup's menu: pause and resume, and logout, after a sign-in from the window.
+    /// </summary>
+    public class SettingsTests
+    {
+        private static string Local(string path) => FirstSync.Local(path);
+
+        /// <summary>
+        /// Signs in from the window, waits for the first sync and opens the popup as the tray icon does.
+        /// </summary>
+        private static Settings OpenPopup()
+        {
+            // The popup reads the entry assembly's version, which a test host does not have: a
+            // program with an empty Main run in this domain stands in for it.
+            if (Assembly.GetEntryAssembly() == null)
+            {
+                string program = Path.Combine(TestEnv.WorkingDirectory, "entry.exe");
+                new Microsoft.CSharp.CSharpCodeProvider().CompileAssemblyFromSource(new System.CodeDom.Compiler.CompilerParameters { GenerateExecutable = true, OutputAssembly = program }, "class Program { static void Main() { } }");
+                System.AppDomain.CurrentDomain.ExecuteAssembly(program);
+            }
+            StandIn.SignIn();
+            Assert.True(StandIn.WaitFor(() => File.Exists(Local("Acme/Projects/Alpha/Drafts/draft1.txt"))
+                && !string.IsNullOrEmpty(new DataBase().GetIDFile(Local("Acme/Projects/Alpha/Drafts"), "draft1.txt").FileId), 60));
+            Settings popup = new Settings();
+            popup.Show();
+            return popup;
+        }
+
+        private static void Click(Settings popup, string item)
+        {
+            ((ToolStripMenuItem)typeof(Settings).GetField(item, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(popup)).PerformClick();
+        }
+
+        private static bool InCloud(string name) => APIHelper.GetNorvinixList("File", Common.GetInfo(Local("Acme/Projects") + Common.folderinfo)).Any(f => f.Name == name);
+
+        [Fact]
+        public void PauseStopsSyncingAndResumeUploadsWhatWasMadeMeanwhile()
+        {
+            using (new StandIn())
+            {
+            Settings popup = OpenPopup();
+
+            Click(popup, "pushSyncingToolStripMenuItem");
+            Properties.Settings.Default.Reload();
+            Assert.False(Properties.Settings.Default.autometicSync);
+            Assert.False(Global.isSyncingEnabled);
+
+            File.WriteAllText(Local("Acme/Projects/while-paused.txt"), "made while paused");
+            StandIn.WaitFor(() => false, 11);
+            Assert.False(InCloud("while-paused.txt"));
+            Assert.DoesNotContain(Global.ChangesCollections.ToList(), c => c.Name == "while-paused.txt");
+
+            Click(popup, "pushSyncingToolStripMenuItem");
+            Properties.Settings.Default.Reload();
+            Assert.True(Properties.Settings.Default.autometicSync);
+            Assert.True(StandIn.WaitFor(() => InCloud("while-paused.txt")));
+            popup.Close();
+            }
+        }
+
+        [Fact]
+        public void LogoutClearsTheTokensAndAsksForASignIn()
+        {
+            using (new StandIn())
+            {
+            Settings popup = OpenPopup();
+
+            Click(popup, "LogoutToolStripMenuItem");
+            Properties.Settings.Default.Reload();
+            Assert.True(string.IsNullOrEmpty(Properties.Settings.Default.authkey));
+            Assert.True(string.IsNullOrEmpty(Properties.Settings.Default.refreshToken));
+            Assert.False(popup.Visible);
+
+            Login login = Application.OpenForms.OfType<Login>().Single(f => f.Visible);
+            StandIn.WaitFor(() => false, 2);
+            Assert.False(Global.isUserLogin);
+            Assert.True(login.btnLogin.Enabled);
+
+            login.btnLogin.PerformClick();
+            Assert.True(StandIn.WaitFor(() => Global.isUserLogin));
+            Assert.False(login.Visible);
+            }
+        }
+    }
+}
