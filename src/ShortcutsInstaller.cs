@@ -178,7 +178,7 @@ namespace IxneTra
                 // A non-empty STARTUP value launches the installed client with the argument "123".
                 if (Context.Parameters["STARTUP"] != string.Empty)
                 {
-                    System.Diagnostics.Process.Start(Path.GetDirectoryName(Context.Parameters["AssemblyPath"]) + "\\IxneTra.exe", "123");
+                    System.Diagnostics.Process.Start(Path.Combine(Path.GetDirectoryName(Context.Parameters["AssemblyPath"]), "IxneTra.exe"), "123");
                 }
             }
             catch (Exception ex)

@@ -42,6 +42,9 @@ namespace IxneTra.Tests
             string from = TestEnv.NewFolder("From");
             string to = TestEnv.NewFolder("To");
             File.WriteAllText(Path.Combine(to, "moved.txt"), "x");
+            // The watcher's own events for the file above are let pass first.
+            Thread.Sleep(1000);
+            Global.ChangesCollections.Clear();
 
             watch.WatcherAction(this, new FileSystemEventArgs(WatcherChangeTypes.Deleted, from, "moved.txt"));
             watch.WatcherAction(this, new FileSystemEventArgs(WatcherChangeTypes.Created, to, "moved.txt"));

@@ -19,24 +19,15 @@ namespace IWshRuntimeLibrary
     public class WshSpecialFolders
     {
         /// <summary>
-        /// Names as Windows Script Host spells them ("AllUsersDesktop", "Desktop", ...); an unknown
-        /// name throws, as the COM object does.
+        /// Only "AllUsersDesktop", the one name the installer asks for, is known here. Mono has no
+        /// all-users desktop on Linux: the user's desktop stands in for it.
         /// </summary>
         public object Item(ref object Index)
         {
-            switch (Convert.ToString(Index))
-            {
-                case "AllUsersDesktop":
-                    return Environment.GetFolderPath(Environment.SpecialFolder.CommonDesktopDirectory);
-                case "Desktop":
-                    return Environment.GetFolderPath(Environment.SpecialFolder.DesktopDirectory);
-                case "Programs":
-                    return Environment.GetFolderPath(Environment.SpecialFolder.Programs);
-                case "Startup":
-                    return Environment.GetFolderPath(Environment.SpecialFolder.Startup);
-                default:
-                    throw new ArgumentException("Unknown special folder " + Index);
-            }
+            if (Convert.ToString(Index) != "AllUsersDesktop")
+                throw new ArgumentException("Unknown special folder " + Index);
+            string folder = Environment.GetFolderPath(Environment.SpecialFolder.CommonDesktopDirectory);
+            return folder != "" ? folder : Environment.GetFolderPath(Environment.SpecialFolder.DesktopDirectory);
         }
     }
 
