@@ -13,10 +13,6 @@ namespace IxneTra
         private static log4net.ILog loggerJSON = log4net.LogManager.GetLogger("JSONLog");
 
         /// <summary>
-        /// Each entry is wrapped between two separator lines so that entries spanning several lines
-        /// can be told apart in the file.
-        /// </summary>
-        /// <summary>
         /// log4net is configured from the program's config file on first use, once the working
         /// folder that its file names start with is known.
         /// </summary>
@@ -26,6 +22,10 @@ namespace IxneTra
             log4net.Config.XmlConfigurator.Configure();
         }
 
+        /// <summary>
+        /// Each entry is wrapped between two separator lines so that entries spanning several lines
+        /// can be told apart in the file.
+        /// </summary>
         private static readonly string sLineAppender = "====================================================================================";
         public static void ErrorLog(string error)
         {

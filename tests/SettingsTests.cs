@@ -47,23 +47,23 @@ namespace IxneTra.Tests
         {
             using (new StandIn())
             {
-            Settings popup = OpenPopup();
+                Settings popup = OpenPopup();
 
-            Click(popup, "pushSyncingToolStripMenuItem");
-            Properties.Settings.Default.Reload();
-            Assert.False(Properties.Settings.Default.autometicSync);
-            Assert.False(Global.isSyncingEnabled);
+                Click(popup, "pushSyncingToolStripMenuItem");
+                Properties.Settings.Default.Reload();
+                Assert.False(Properties.Settings.Default.autometicSync);
+                Assert.False(Global.isSyncingEnabled);
 
-            File.WriteAllText(Local("Acme/Projects/while-paused.txt"), "made while paused");
-            StandIn.WaitFor(() => false, 11);
-            Assert.False(InCloud("while-paused.txt"));
-            Assert.DoesNotContain(Global.ChangesCollections.ToList(), c => c.Name == "while-paused.txt");
+                File.WriteAllText(Local("Acme/Projects/while-paused.txt"), "made while paused");
+                StandIn.WaitFor(() => false, 11);
+                Assert.False(InCloud("while-paused.txt"));
+                Assert.DoesNotContain(Global.ChangesCollections.ToList(), c => c.Name == "while-paused.txt");
 
-            Click(popup, "pushSyncingToolStripMenuItem");
-            Properties.Settings.Default.Reload();
-            Assert.True(Properties.Settings.Default.autometicSync);
-            Assert.True(StandIn.WaitFor(() => InCloud("while-paused.txt")));
-            popup.Close();
+                Click(popup, "pushSyncingToolStripMenuItem");
+                Properties.Settings.Default.Reload();
+                Assert.True(Properties.Settings.Default.autometicSync);
+                Assert.True(StandIn.WaitFor(() => InCloud("while-paused.txt")));
+                popup.Close();
             }
         }
 
@@ -72,22 +72,22 @@ namespace IxneTra.Tests
         {
             using (new StandIn())
             {
-            Settings popup = OpenPopup();
+                Settings popup = OpenPopup();
 
-            Click(popup, "LogoutToolStripMenuItem");
-            Properties.Settings.Default.Reload();
-            Assert.True(string.IsNullOrEmpty(Properties.Settings.Default.authkey));
-            Assert.True(string.IsNullOrEmpty(Properties.Settings.Default.refreshToken));
-            Assert.False(popup.Visible);
+                Click(popup, "LogoutToolStripMenuItem");
+                Properties.Settings.Default.Reload();
+                Assert.True(string.IsNullOrEmpty(Properties.Settings.Default.authkey));
+                Assert.True(string.IsNullOrEmpty(Properties.Settings.Default.refreshToken));
+                Assert.False(popup.Visible);
 
-            Login login = Application.OpenForms.OfType<Login>().Single(f => f.Visible);
-            StandIn.WaitFor(() => false, 2);
-            Assert.False(Global.isUserLogin);
-            Assert.True(login.btnLogin.Enabled);
+                Login login = Application.OpenForms.OfType<Login>().Single(f => f.Visible);
+                StandIn.WaitFor(() => false, 2);
+                Assert.False(Global.isUserLogin);
+                Assert.True(login.btnLogin.Enabled);
 
-            login.btnLogin.PerformClick();
-            Assert.True(StandIn.WaitFor(() => Global.isUserLogin));
-            Assert.False(login.Visible);
+                login.btnLogin.PerformClick();
+                Assert.True(StandIn.WaitFor(() => Global.isUserLogin));
+                Assert.False(login.Visible);
             }
         }
     }

@@ -8,8 +8,7 @@ namespace IxneTra.Tests
 {
     /// <summary>
     /// Places the program's working directory (the Norvinix folder, logs, datastore.db) and its
-    /// user settings in a new
-    /// temporary folder for this test run, and puts stubs/ first on PATH.
+    /// user settings in a new temporary folder for this test run, and puts stubs/ first on PATH.
     /// </summary>
     public static class TestEnv
     {

@@ -22,12 +22,12 @@ namespace IxneTra.Properties {
             }
         }
         
-        private static readonly object saveLock = new object();
-        
         /// <summary>
         /// The watcher and the sync threads save at the same time; one save at a time keeps
         /// user.config whole.
         /// </summary>
+        private static readonly object saveLock = new object();
+        
         /// <summary>
         /// Mono resets only the values already loaded, so they are loaded first.
         /// </summary>
