@@ -303,10 +303,8 @@ namespace IxneTra
             {
                 FileInfo fileInfo = new FileInfo(file);
                 // Returns "NA" without uploading for Office lock files ("~$"), .tmp and .ini
-                // files, and files whose attributes are exactly Hidden or exactly System. The
-                // equality tests mean a file that is Hidden together with any other attribute,
-                // such as Archive, is still uploaded.
-                if (fileInfo.FullName.Contains("~$") || fileInfo.Extension == ".tmp" || fileInfo.Extension == ".ini" || fileInfo.Attributes == FileAttributes.Hidden || fileInfo.Attributes == FileAttributes.System)
+                // files, and files with the Hidden or System attribute, whatever else is set.
+                if (fileInfo.FullName.Contains("~$") || fileInfo.Extension == ".tmp" || fileInfo.Extension == ".ini" || fileInfo.Attributes.HasFlag(FileAttributes.Hidden) || fileInfo.Attributes.HasFlag(FileAttributes.System))
                     return "NA";
 
                 // New-file upload runs four steps in a fixed order: create, part, upload,
@@ -374,7 +372,7 @@ namespace IxneTra
             try
             {
                 FileInfo fileInfo = new FileInfo(file);
-                if (fileInfo.FullName.Contains("~$") || fileInfo.Extension == ".tmp" || fileInfo.Extension == ".ini" || fileInfo.Attributes == FileAttributes.Hidden || fileInfo.Attributes == FileAttributes.System)
+                if (fileInfo.FullName.Contains("~$") || fileInfo.Extension == ".tmp" || fileInfo.Extension == ".ini" || fileInfo.Attributes.HasFlag(FileAttributes.Hidden) || fileInfo.Attributes.HasFlag(FileAttributes.System))
                     return "NA";
 
                 // Same four-step sequence as the new-file upload. Here the ID is an existing

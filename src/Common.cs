@@ -155,15 +155,15 @@ namespace IxneTra
             if (!File.Exists(GetWorkingDirectory() + "\\Synced.ico"))
             {
                 System.Drawing.Icon myIcon = Properties.Resources.synced;
-                System.IO.Stream myStream = System.IO.File.OpenWrite(iconPath);
-                myIcon.Save(myStream);
+                using (System.IO.Stream myStream = System.IO.File.OpenWrite(iconPath))
+                    myIcon.Save(myStream);
             }
 
             if (!File.Exists(GetWorkingDirectory() + "\\user.ico"))
             {
                 System.Drawing.Icon myIcon = Properties.Resources.user;
-                System.IO.Stream myStream = System.IO.File.OpenWrite(userIconPath);
-                myIcon.Save(myStream);
+                using (System.IO.Stream myStream = System.IO.File.OpenWrite(userIconPath))
+                    myIcon.Save(myStream);
             }
 
             var desktopIni = System.IO.Path.Combine(targetFolderPath, "desktop.ini");
@@ -395,7 +395,8 @@ namespace IxneTra
         }
         /// <summary>
         /// With id "0", lists the top-level folders of section sectionId; otherwise lists the
-        /// children of folder id. Recursive calls pass only the id.
+        /// children of folder id. Recursive calls pass only the id, for the folders listed here
+        /// (not for the ones their calls append).
         /// </summary>
         public static List<APIHelper.NorvinixInfo> GetFolderRecursive(string id = "0", string sectionId = "0")
         {
@@ -406,7 +407,8 @@ namespace IxneTra
             }
             else
                 list = APIHelper.GetNorvinixList("Folder", id);
-            for (int i = 0; i < list.Count; i++)
+            int count = list.Count;
+            for (int i = 0; i < count; i++)
             {
                 list.AddRange(GetFolderRecursive(list[i].id));
             }
@@ -561,22 +563,21 @@ namespace IxneTra
                 {
                     regKeyTmp = regKeyTmp?.CreateSubKey(@"{" + strGUID + @"}", RegistryKeyPermissionCheck.ReadWriteSubTree);
                     regKeyTmp?.SetValue("", "Norvinix", RegistryValueKind.String);
-                    regKeyTmp?.SetValue("SortOrderIndex", 42, RegistryValueKind.DWord);
+                    regKeyTmp?.SetValue("SortOrderIndex", 0x42, RegistryValueKind.DWord);
                     regKeyTmp?.SetValue("System.IsPinnedToNamespaceTree", 1, RegistryValueKind.DWord);
                     var fileitproPath = GetWorkingDirectory()+ "\\IxneTra.exe";
                     regKeyTmp?.CreateSubKey("DefaultIcon", RegistryKeyPermissionCheck.ReadWriteSubTree).SetValue("", fileitproPath + ",0");
                     regKeyTmp?.CreateSubKey("InProcServer32", RegistryKeyPermissionCheck.ReadWriteSubTree).SetValue("", @"%SYSTEMROOT%\system32\shell32.dll");
                     regKeyTmp?.CreateSubKey("Instance", RegistryKeyPermissionCheck.ReadWriteSubTree).SetValue("CLSID", "{0E5AAE11-A475-4c5b-AB00-C66DE400274E}");
-                    regKeyTmp?.CreateSubKey("ShellFolder", RegistryKeyPermissionCheck.ReadWriteSubTree).SetValue("Attributes", 42, RegistryValueKind.DWord);
+                    regKeyTmp?.CreateSubKey("ShellFolder", RegistryKeyPermissionCheck.ReadWriteSubTree).SetValue("Attributes", unchecked((int)0xF080004D), RegistryValueKind.DWord);
 
                     regKeyTmp = regKey?.OpenSubKey(@"SOFTWARE\Classes\CLSID\{" + strGUID + @"}\ShellFolder", true);
-                    regKeyTmp?.SetValue("FolderValueFlags", "28", RegistryValueKind.DWord);
+                    regKeyTmp?.SetValue("FolderValueFlags", 0x28, RegistryValueKind.DWord);
 
                     regKeyTmp = regKey?.OpenSubKey(@"SOFTWARE\Classes\CLSID\{" + strGUID + @"}\Instance", true);
                     regKeyTmp?.CreateSubKey("InitPropertyBag", RegistryKeyPermissionCheck.ReadWriteSubTree).SetValue("Attributes", 0x11, RegistryValueKind.DWord);
                     regKeyTmp = regKey?.OpenSubKey(@"SOFTWARE\Classes\CLSID\{" + strGUID + @"}\Instance\InitPropertyBag", true);
-                    // The target path is fixed here and is not derived from GetWorkingDirectory.
-                    regKeyTmp?.SetValue("TargetFolderPath", "C:\\PROGRA~2\\Norvinix\\NorvinixSetup\\Norvinix", RegistryValueKind.String);
+                    regKeyTmp?.SetValue("TargetFolderPath", System.IO.Path.Combine(GetWorkingDirectory(), "Norvinix"), RegistryValueKind.String);
 
                     regKeyTmp = regKey?.OpenSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Explorer\Desktop\NameSpace", true);
                     regKeyTmp = regKeyTmp?.CreateSubKey(@"{" + strGUID + @"}", RegistryKeyPermissionCheck.ReadWriteSubTree);

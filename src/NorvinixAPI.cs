@@ -78,14 +78,13 @@ namespace IxneTra
 
                     var response = await client.GetAsync(apiPath, HttpCompletionOption.ResponseHeadersRead);
 
-                    // A 403 response is skipped without writing anything or recording the file;
-                    // every other status, including errors, falls through and its body is written
-                    // to disk.
-                    if (response.StatusCode != HttpStatusCode.Forbidden)
+                    // Only a success status has its body written to disk; a 403 or an error is
+                    // skipped without writing anything or recording the file.
+                    if (response.IsSuccessStatusCode)
                     {
                         // The body goes to a ".tmp" file first so the final name only appears once
-                        // the whole download has been written.
-                        using (var outputStream = File.OpenWrite(Path.Combine(createFolder, section) + "/" + path + "/" + Name + ".tmp"))
+                        // the whole download has been written; a leftover ".tmp" is truncated.
+                        using (var outputStream = File.Create(Path.Combine(createFolder, section) + "/" + path + "/" + Name + ".tmp"))
                         {
                             HttpContent content = new StreamContent(await response.Content.ReadAsStreamAsync());
                             await content.CopyToAsync(outputStream);

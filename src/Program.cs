@@ -73,9 +73,9 @@ namespace IxneTra
         {
             using (RegistryKey key = Registry.CurrentUser.OpenSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run", true))
             {
-                // The path is wrapped in quotes so a working directory containing spaces still
+                // The executable's path is wrapped in quotes so a folder containing spaces still
                 // starts correctly.
-                key.SetValue("IxneTra", "\"" + System.IO.Path.Combine(Common.GetWorkingDirectory(), "Norvinix") + "\"");
+                key.SetValue("IxneTra", "\"" + System.Reflection.Assembly.GetExecutingAssembly().Location + "\"");
             }
 
             // Sets the desktop folder

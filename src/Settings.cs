@@ -40,6 +40,8 @@ namespace IxneTra
             // The config value is in seconds. For example, 3600 becomes 3,600,000 ms. A missing
             // key converts to 0, which the timer rejects as an interval.
             timerForAutoUpdate.Interval = Convert.ToInt32(ConfigurationManager.AppSettings["AutoUpdaterTimerCheck"]) * 1000;
+            // The ticks run on the window's thread, since they read and set the update link.
+            timerForAutoUpdate.SynchronizingObject = this;
             timerForAutoUpdate.Elapsed += new ElapsedEventHandler(this.checkForUpdate_elapsed);
             timerForAutoUpdate.Start();
             labelVersion.Text = string.Format("{0}", System.Reflection.Assembly.GetEntryAssembly().GetName().Version);
@@ -152,8 +154,9 @@ namespace IxneTra
                 System.Threading.Thread.Sleep(350);
 
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                VeldefenSyncingLog.ErrorLog(Common.GetExceptionDetails(ex));
             }
             finally
             {
@@ -170,8 +173,9 @@ namespace IxneTra
                 Process.Start(new ProcessStartInfo(Path.Combine(Common.GetWorkingDirectory(),"Norvinix")));
                 System.Threading.Thread.Sleep(350);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                VeldefenSyncingLog.ErrorLog(Common.GetExceptionDetails(ex));
             }
             finally
             {

@@ -267,17 +267,16 @@ namespace IxneTra
 
         private void DeleteShortcuts()
         {
-            // The all-users desktop and Start Menu deletions share one try block; if the special
-            // folder lookup throws, the Start Menu shortcut is not deleted either.
+            // The Start Menu shortcut is deleted even when the all-users desktop lookup throws.
             try // to find the desktop, assuming there's a current user with admin privs
             {
                 object pathKey = "AllUsersDesktop";
                 string folder = new WshShell().SpecialFolders.Item(ref pathKey).ToString();
                 DeleteShortcut(folder, ShortcutName);
-                
-                DeleteShortcut(WindowsLaunchFolder, ShortcutName);     
             }
             catch { }
+
+            DeleteShortcut(WindowsLaunchFolder, ShortcutName);
 
             // The per-user desktop and Quick Launch are always tried, because Install may have
             // used either desktop location.

@@ -54,9 +54,9 @@ namespace IxneTra
                         {
                             string partialSectionPath = Common.FolderExist(folder.sectionid, false);
                             // For partial accounts the section folder comes from the section id
-                            // mapping. If it is unmapped, the path falls back to the account
-                            // folder itself, so the scan then covers the whole account.
-                            directorypath = Path.Combine(path, partialSectionPath == "NA" ? "" : partialSectionPath);
+                            // mapping. If it is unmapped, the default <account>\<section> folder is
+                            // used, as for full accounts.
+                            directorypath = Path.Combine(path, partialSectionPath == "NA" ? folder.sectionName : partialSectionPath);
                         }
                         // fetching shared folder and files details from cloud
                         lstCloud = Common.GetFolderRecursive("0",  folder.sectionid);
@@ -86,8 +86,9 @@ namespace IxneTra
 
                             // A folder created within the last two minutes is never removed, which
                             // gives a new local folder time to be uploaded before a Remove pass
-                            // would treat it as absent from the cloud.
-                            if (action == ActionToPerform.Remove && info.CreationTime < DateTime.Now.AddMinutes(-2))
+                            // would treat it as absent from the cloud. A folder already gone with
+                            // its removed parent is skipped.
+                            if (action == ActionToPerform.Remove && info.Exists && info.CreationTime < DateTime.Now.AddMinutes(-2))
                             {
                                 VeldefenSyncingLog.DeleteTaskLog("*** DELETING FOLDER *** -> " + info.FullName);
 
@@ -127,10 +128,9 @@ namespace IxneTra
                                             isProcessable = false
                                         });
                                     }
-                                    // Recursive delete removes the whole subtree. Subfolders that
-                                    // were also missing from the cloud may already be gone when
-                                    // their turn comes. In that case Delete throws, and the outer
-                                    // catch ends the whole pass with a return of 0.
+                                    // Recursive delete removes the whole subtree, so subfolders
+                                    // that were also missing from the cloud are gone when their
+                                    // turn comes.
                                     Directory.Delete(fd.ToString(), true);
                                 }
                             }
@@ -144,21 +144,29 @@ namespace IxneTra
                                     // If the folder already has an info file, the folder itself is
                                     // posted again under its parent's id. The parent is the id
                                     // stored beside the parent folder, or
-                                    // Settings.Default.folderId when the parent has none. The
-                                    // response is not saved, so the folder's existing id is kept.
+                                    // Settings.Default.folderId when the parent has none. The new
+                                    // id replaces the old one in the info file, so its files go to
+                                    // the folder made now.
                                     if (File.Exists(folderPath + Common.folderinfo))
                                     {
+                                        string data;
                                         parentid = Common.GetInfo(folderPath + Common.folderinfo);
                                         string mainFolder = Common.RemoveLastFolder(folderPath);
                                         if (File.Exists(mainFolder + Common.folderinfo))
                                         {
                                             string mainFolderParentID = Common.GetInfo(mainFolder + Common.folderinfo);
-                                            APIHelper.PostAPI(APIConstants.Folder, new { parentResourceId = mainFolderParentID, folderName = Common.GetLastFolder(folderPath) });
+                                            data = APIHelper.PostAPI(APIConstants.Folder, new { parentResourceId = mainFolderParentID, folderName = Common.GetLastFolder(folderPath) });
                                         }
                                         else
                                         {
-                                            APIHelper.PostAPI(APIConstants.Folder, new { parentResourceId = Properties.Settings.Default.folderId, folderName = Common.GetLastFolder(folderPath) });
+                                            data = APIHelper.PostAPI(APIConstants.Folder, new { parentResourceId = Properties.Settings.Default.folderId, folderName = Common.GetLastFolder(folderPath) });
 
+                                        }
+                                        dynamic responseData = JsonConvert.DeserializeObject(data);
+                                        if (data.Contains("id"))
+                                        {
+                                            File.Delete(folderPath + Common.folderinfo);
+                                            Common.SaveInfo(Convert.ToString(responseData["id"]), folderPath);
                                         }
                                     }
                                     else
@@ -236,7 +244,7 @@ namespace IxneTra
                                             // The upload is skipped when the cloud folder already
                                             // holds a file of that exact name. SingleOrDefault
                                             // throws if the name appears more than once, and the
-                                            // empty catch below then silently skips that file.
+                                            // catch below then logs and skips that file.
                                             if (filelist.Where(x => x.Name == FileName).SingleOrDefault() == null)
                                             {
                                                 var response = APIHelper.PostAPI(parentid, filePath);
@@ -252,9 +260,9 @@ namespace IxneTra
                                                 }
                                             }
                                         }
-                                        catch (Exception)
+                                        catch (Exception ex)
                                         {
-
+                                            VeldefenSyncingLog.ErrorLog(Common.GetExceptionDetails(ex));
                                         }
                                     }
                                 }
@@ -278,7 +286,7 @@ namespace IxneTra
 
                 // Account folders are handled last, once every section has been processed, and
                 // they are matched by full path as returned by FolderExist.
-                ManageUnwanted(action, RemovalType.Account, accountList.Select(x => x.accountId).ToList());
+                ManageUnwanted(action, RemovalType.Account, accountList.Select(x => x.accountId).ToList(), accountNames: accountList.Select(x => x.accountName).ToList());
                 GC.Collect();
                 Global.IsOffileCheckDone = true;
                 return 1;
@@ -291,7 +299,7 @@ namespace IxneTra
         }
 
         [AuthorInfo(message = "Accounts & Sections | Upload & Remove while idlesync is being executed")]
-        private static int ManageUnwanted(ActionToPerform action, RemovalType removalType, List<string> args, string args1 = "", string idAccount = "", bool isPartialAccount = false)
+        private static int ManageUnwanted(ActionToPerform action, RemovalType removalType, List<string> args, string args1 = "", string idAccount = "", bool isPartialAccount = false, List<string> accountNames = null)
         {
             try
             {
@@ -303,11 +311,12 @@ namespace IxneTra
                     List<string> accountPath = new List<string>();
                     foreach (var account in args)
                     {
-                        accountPath.Add(Common.FolderExist(account, true));
+                        string folder = Common.FolderExist(account, true);
+                        accountPath.Add(folder == "NA" && accountNames != null ? Path.Combine(rootfolder, accountNames[args.IndexOf(account)]) : folder);
                     }
-                    // An account whose path FolderExist reports as "NA" adds "NA" to the list,
-                    // which matches no folder. Every top-level folder not mapped to a current
-                    // cloud account is removed.
+                    // An account whose path FolderExist reports as "NA" keeps its default
+                    // Norvinix\<accountName> folder, which the sections synced into. Every other
+                    // top-level folder not mapped to a current cloud account is removed.
                     var accountifoFoldersToAct = lstCloudAccount.Where(item => !accountPath.Contains(item));
 
                     // Every loose file at the Norvinix root other than the marker files is deleted

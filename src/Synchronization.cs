@@ -196,14 +196,14 @@ namespace IxneTra
                 string TempSourcePath = Common.FolderExist(AffectableId, false);
                 if (TempSourcePath != "NA")
                 {
-                    // TargetDirectory is a folder id here, not a path. If it is unknown, the "NA"
-                    // result fails the containment check, so nothing is moved.
+                    // TargetDirectory is a folder id here, not a path. If it is unknown ("NA"),
+                    // nothing is moved.
                     String TempDestinationPath = Common.FolderExist(TargetDirectory, false);
                     String SourcePath = System.IO.Path.Combine(TempSourcePath, AffectableName);
                     String DestinationPath = System.IO.Path.Combine(TempDestinationPath, AffectableName);
                     // The move is only done when the source exists and the destination does not,
                     // so an existing file is never overwritten.
-                    if (IsWithinFolder(TempSourcePath, AffectableName) && IsWithinFolder(TempDestinationPath, AffectableName)
+                    if (TempDestinationPath != "NA" && IsWithinFolder(TempSourcePath, AffectableName) && IsWithinFolder(TempDestinationPath, AffectableName)
                         && (System.IO.File.Exists(SourcePath) && !File.Exists(DestinationPath)))
                     {
                         System.IO.File.Move(SourcePath, DestinationPath);
@@ -304,13 +304,14 @@ namespace IxneTra
 
                 client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", Properties.Settings.Default.authkey);
                 var result = await client.GetAsync(FileUrl, HttpCompletionOption.ResponseHeadersRead);
-                // Only 403 is treated as a failure; any other status, including error pages, has
-                // its body saved as the file.
-                if (result.StatusCode != System.Net.HttpStatusCode.Forbidden)
+                // Only a success status has its body saved as the file; a 403 or an error page
+                // writes and records nothing.
+                if (result.IsSuccessStatusCode)
                 {
                     // The body is written to a ".tmp" file first, so a half-finished download
-                    // never appears under the real name.
-                    using (var output = System.IO.File.OpenWrite(string.Format("{0}\\{1}", pathToStore, fileName + ".tmp")))
+                    // never appears under the real name. A ".tmp" left by an earlier download is
+                    // truncated.
+                    using (var output = System.IO.File.Create(string.Format("{0}\\{1}", pathToStore, fileName + ".tmp")))
                     {
                         var content = new StreamContent(await result.Content.ReadAsStreamAsync());
                         await content.CopyToAsync(output);

@@ -49,11 +49,11 @@ namespace IxneTra
         public static void JSONLog(string json)
         {
             // JSON is written only when the LogJSON setting is exactly "Y". The comparison is
-            // case-sensitive.
-            if (ConfigurationManager.AppSettings["LogJSON"].Equals("Y"))
+            // case-sensitive, and a missing setting writes nothing.
+            if ("Y".Equals(ConfigurationManager.AppSettings["LogJSON"]))
             {
                 log4net.GlobalContext.Properties["logPath"] = Common.GetWorkingDirectory();
-                loggerInfo.Info(sLineAppender + Environment.NewLine + json + Environment.NewLine + sLineAppender);
+                loggerJSON.Info(sLineAppender + Environment.NewLine + json + Environment.NewLine + sLineAppender);
             }
         }
     }

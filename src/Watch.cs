@@ -80,10 +80,9 @@ namespace IxneTra
                             });
 
                         }
-
+                        fileSystemDeleteAction = null;
+                        isfileSystemDeleteActionFile = false;
                     }
-                    fileSystemDeleteAction = null;
-                    isfileSystemDeleteActionFile = false;
                     deleteTimer.Stop();
 
 
@@ -93,7 +92,7 @@ namespace IxneTra
             }
             catch (Exception ex)
             {
-                ex.ToString();
+                VeldefenSyncingLog.ErrorLog(Common.GetExceptionDetails(ex));
             }
 
 
@@ -245,11 +244,14 @@ namespace IxneTra
                     // it.
                     if (e.ChangeType == WatcherChangeTypes.Deleted)
                     {
-                        fileSystemDeleteAction = e;
-                        // Whether the deleted path was a file cannot be checked on disk, so any
-                        // extension counts as a file. A folder whose name contains a dot counts as
-                        // one too.
-                        isfileSystemDeleteActionFile = String.IsNullOrEmpty(file.Extension) ? false : true;
+                        lock (_lock)
+                        {
+                            fileSystemDeleteAction = e;
+                            // Whether the deleted path was a file cannot be checked on disk, so any
+                            // extension counts as a file. A folder whose name contains a dot counts
+                            // as one too.
+                            isfileSystemDeleteActionFile = String.IsNullOrEmpty(file.Extension) ? false : true;
+                        }
                         deleteTimer.Start();
                     }
                     if (e.ChangeType == WatcherChangeTypes.Changed)
@@ -272,14 +274,14 @@ namespace IxneTra
                                 }
                                 else
                                 {
-                                    // The computed index is not used; changed folders are always
-                                    // placed at position 1.
+                                    // A changed folder goes right after the pending Created entry
+                                    // of its nearest ancestor.
                                     int index = Global.GetIndexToInsert(Common.RemoveLastFolder(e.FullPath));
-                                    int count = 1;
+                                    int count = index + 1;
 
-                                    // Position 1 is used only when the list holds at least two
-                                    // entries; otherwise the change goes to the end.
-                                    if (Global.ChangesCollections != null && Global.ChangesCollections.Count > count)
+                                    // Without such an entry, or when it is the last one, the change
+                                    // goes to the end.
+                                    if (index >= 0 && Global.ChangesCollections != null && Global.ChangesCollections.Count > count)
                                     {
                                         Global.ChangesCollections.Insert(count, new ChangesCollection()
                                         {
@@ -315,6 +317,12 @@ namespace IxneTra
             catch (Exception ex)
             {
                 VeldefenSyncingLog.ErrorLog(Common.GetExceptionDetails(ex));
+            }
+            finally
+            {
+                // A deletion still held (the event was filtered out) waits for the timer again.
+                if (fileSystemDeleteAction != null)
+                    deleteTimer.Start();
             }
 
 

@@ -47,6 +47,7 @@ namespace IxneTra.Tests
             string folderId = NewCloudFolder(Id("Acme/Projects/Alpha"), "Cloud Made");
             string fileId = UploadFromElsewhere(Id("Acme/Projects/Alpha"), "cloud.txt", "from another client");
             NewCloudFolder("1", "Legal");
+            File.WriteAllText(Local("Acme/Projects/Alpha/cloud.txt.tmp"), "a longer leftover of a download that failed");
 
             ApplyCloudChanges();
 
@@ -110,6 +111,18 @@ namespace IxneTra.Tests
             ApplyCloudChanges();
             Assert.Equal(tempId, Id("Acme/Projects/Temporary"));
             Assert.Equal("item,amount\nrent,1000\n", File.ReadAllText(Local("Acme/Finance/budget.csv")));
+        }
+
+        [Fact]
+        public void FailedDownloadWritesNothing()
+        {
+            Synchronization.DoSync(SyncOption.folderSubfileNew, Id("Acme/Projects"), "ghost.txt", "999999").Wait();
+            NorvinixAPI.SyncFile(999998, "ghost2.txt", "Projects", "Acme", "1");
+            System.Threading.Thread.Sleep(2000);
+
+            Assert.False(File.Exists(Local("Acme/Projects/ghost.txt")));
+            Assert.False(File.Exists(Local("Acme/Projects/ghost2.txt")));
+            Assert.Null(new DataBase().FillFileInformation("999999").FileId);
         }
 
         [Fact]

@@ -2,6 +2,7 @@ using System;
 using System.Data;
 using System.IO;
 using BRILEVIK.Helper;
+using Microsoft.Win32;
 using Xunit;
 
 namespace IxneTra.Tests
@@ -73,7 +74,9 @@ namespace IxneTra.Tests
             Assert.Equal(string.Empty, DataHelper.IsStringNullOrEmpty(DBNull.Value));
             Assert.Equal(false, DataHelper.IsBooleanNullOrEmpty(DBNull.Value));
             Assert.False(DataHelper.IsDatatableContainRecords(new DataTable()));
-            Assert.True(DataHelper.matchExactString("report-2024.pdf", @"\d{4}"));
+            Assert.False(DataHelper.matchExactString("report-2024.pdf", @"\d{4}"));
+            Assert.False(DataHelper.matchExactString("report.pdf", "report"));
+            Assert.True(DataHelper.matchExactString("a(b", "a(b"));
         }
 
         [Fact]
@@ -86,6 +89,27 @@ namespace IxneTra.Tests
             {
                 Assert.Contains(marker, reader.ReadToEnd());
             }
+        }
+
+        [Fact]
+        public void StartupEntryAndNavigationPaneEntryNameTheProgramAndTheFolder()
+        {
+            Registry.CurrentUser.CreateSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Run").Dispose();
+            Program.AddApplicationToStartup();
+            using (RegistryKey run = Registry.CurrentUser.OpenSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Run"))
+                Assert.Equal("\"" + typeof(Program).Assembly.Location + "\"", run.GetValue("IxneTra"));
+
+            const string clsid = @"SOFTWARE\Classes\CLSID\{4cd32313-9e7e-4fb9-b1f6-fc63a71731e8}";
+            Registry.CurrentUser.DeleteSubKeyTree(clsid, false);
+            Registry.CurrentUser.CreateSubKey(@"SOFTWARE\Classes\CLSID").Dispose();
+            Common.CreateQuickFolder();
+            using (RegistryKey key = Registry.CurrentUser.OpenSubKey(clsid))
+            {
+                Assert.Equal(0x42, key.GetValue("SortOrderIndex"));
+                Assert.Equal(0x28, key.OpenSubKey("ShellFolder").GetValue("FolderValueFlags"));
+                Assert.Equal(TestEnv.Norvinix, key.OpenSubKey(@"Instance\InitPropertyBag").GetValue("TargetFolderPath"));
+            }
+            Common.RemoveQuickFolder();
         }
 
         [Fact]

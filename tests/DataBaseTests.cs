@@ -25,13 +25,18 @@ namespace IxneTra.Tests
             db.RenameFile("9001", "c.txt");
             Assert.Equal("c.txt", db.FillFileInformation("9001").FileName);
 
+            db.SaveFile(new FileInformation { FileId = "9003", FileName = "d.txt", FilePath = "/w/Acc/Sec2" });
             db.ChangePath("/w/Acc/Sec", "/w/Acc/Moved");
             Assert.Equal("/w/Acc/Moved/Sub", db.FillFileInformation("9002").FilePath);
+            Assert.Equal("/w/Acc/Sec2", db.FillFileInformation("9003").FilePath);
+            db.ChangePath("/w/Acc/S_c2", "/w/Acc/Wild");
+            Assert.Equal("/w/Acc/Sec2", db.FillFileInformation("9003").FilePath);
             db.ChangePathFile("9002", "/w/Acc/Other");
             Assert.Equal("9002", db.GetIDFile("/w/Acc/Other", "b.txt").FileId);
 
             db.DeleteFile("9001");
             db.DeleteFile("9002");
+            db.DeleteFile("9003");
             Assert.Null(db.FillFileInformation("9001").FileId);
         }
     }

@@ -27,8 +27,10 @@ namespace IxneTra.Tests
                 new Microsoft.CSharp.CSharpCodeProvider().CompileAssemblyFromSource(new System.CodeDom.Compiler.CompilerParameters { GenerateExecutable = true, OutputAssembly = program }, "class Program { static void Main() { } }");
                 System.AppDomain.CurrentDomain.ExecuteAssembly(program);
             }
+            // The offline check's upload pass, which pausing does not stop, is over before the popup opens.
+            Global.IsOffileCheckDone = false;
             StandIn.SignIn();
-            Assert.True(StandIn.WaitFor(() => File.Exists(Local("Acme/Projects/Alpha/Drafts/draft1.txt"))
+            Assert.True(StandIn.WaitFor(() => Global.IsOffileCheckDone && File.Exists(Local("Acme/Projects/Alpha/Drafts/draft1.txt"))
                 && !string.IsNullOrEmpty(new DataBase().GetIDFile(Local("Acme/Projects/Alpha/Drafts"), "draft1.txt").FileId), 60));
             Settings popup = new Settings();
             popup.Show();

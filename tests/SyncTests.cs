@@ -72,6 +72,17 @@ namespace IxneTra.Tests
         }
 
         [Fact]
+        public void CloudTreeIsListedOnceAtAnyDepth()
+        {
+            string draftsId = Common.GetInfo(Local("Acme/Projects/Alpha/Drafts") + Common.folderinfo);
+            APIHelper.PostAPI(APIConstants.Folder, new { parentResourceId = draftsId, folderName = "Deep" });
+
+            var tree = Common.GetFolderRecursive("0", Common.GetInfo(Local("Acme/Projects") + Common.folderinfo));
+
+            Assert.Equal(new[] { "Alpha", "Beta", "Drafts", "Deep" }, tree.Select(f => f.Name));
+        }
+
+        [Fact]
         public void AccountFolderIsCreatedAdoptedOrKept()
         {
             Assert.Equal("EXISTS", NorvinixAPI.SyncAccount(1, "Acme"));
@@ -87,8 +98,16 @@ namespace IxneTra.Tests
         {
             Directory.CreateDirectory(Local("Acme/Finance/Offline Dir"));
             File.WriteAllText(Local("Acme/Finance/Offline Dir/offline.txt"), "made offline");
+            // A folder whose cloud folder was deleted: its marker holds an id the cloud lacks.
+            Directory.CreateDirectory(Local("Acme/Finance/Stale Dir"));
+            Common.SaveInfo("777777", Local("Acme/Finance/Stale Dir"));
+            File.WriteAllText(Local("Acme/Finance/Stale Dir/stale.txt"), "kept locally");
 
             Assert.Equal(1, new SyncHelper().IdleSync(SyncHelper.ActionToPerform.Upload));
+
+            string staleId = Common.GetInfo(Local("Acme/Finance/Stale Dir") + Common.folderinfo);
+            Assert.NotEqual("777777", staleId);
+            Assert.Contains(APIHelper.GetNorvinixList("File", staleId), f => f.Name == "stale.txt");
 
             string offlineId = Common.GetInfo(Local("Acme/Finance/Offline Dir") + Common.folderinfo);
             Assert.Contains(APIHelper.GetNorvinixList("Folder", Common.GetInfo(Local("Acme/Finance") + Common.folderinfo)), f => f.id == offlineId);
@@ -102,12 +121,27 @@ namespace IxneTra.Tests
             Directory.CreateDirectory(Local("Acme/Old Section"));
             Directory.CreateDirectory(Local("Gone Account"));
             Common.SaveInfo("903", Local("Gone Account"), true);
+            // A folder and its subfolder, both gone from the cloud for long.
+            Directory.CreateDirectory(Local("Acme/Finance/Gone/Inner"));
+            Directory.SetLastWriteTime(Local("Acme/Finance/Gone/Inner"), System.DateTime.Now.AddHours(-3));
+            Directory.SetLastWriteTime(Local("Acme/Finance/Gone"), System.DateTime.Now.AddHours(-3));
+            // A partial account and one of its sections whose markers went missing: the default
+            // folders are theirs, and the account's other folders are not this section's to judge.
+            string partnerId = Common.GetInfo(Local("Partner Shared") + Common.folderinfo);
+            string contractsId = Common.GetInfo(Local("Partner Shared/Contracts") + Common.folderinfo);
+            File.Delete(Local("Partner Shared") + Common.folderinfo);
+            File.Delete(Local("Partner Shared/Contracts") + Common.folderinfo);
+            Directory.SetLastWriteTime(Local("Partner Shared/Contracts"), System.DateTime.Now.AddHours(-3));
 
             Assert.Equal(1, new SyncHelper().IdleSync(SyncHelper.ActionToPerform.Remove));
+            Common.SaveInfo(partnerId, Local("Partner Shared"), true);
+            Common.SaveInfo(contractsId, Local("Partner Shared/Contracts"));
 
             Assert.False(Directory.Exists(Local("Acme/Old Section")));
             Assert.False(Directory.Exists(Local("Gone Account")));
+            Assert.False(Directory.Exists(Local("Acme/Finance/Gone")));
             Assert.True(Directory.Exists(Local("Acme/Projects/Alpha")));
+            Assert.True(File.Exists(Local("Partner Shared/Contracts/Signed/signed.txt")));
         }
     }
 }

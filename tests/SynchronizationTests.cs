@@ -32,6 +32,18 @@ namespace IxneTra.Tests
         }
 
         [Fact]
+        public void FileMoveToAnUnknownFolderMovesNothing()
+        {
+            string source = TestEnv.NewFolder("Source");
+            Common.SaveInfo("7301", source);
+            File.WriteAllText(Path.Combine(source, "kept.txt"), "x");
+
+            Synchronization.DoSync(SyncOption.fileMove, "7302", "kept.txt", "7301", "7399").Wait();
+
+            Assert.True(File.Exists(Path.Combine(source, "kept.txt")));
+        }
+
+        [Fact]
         public void NameLeavingItsFolderIsRefused()
         {
             string parent = TestEnv.NewFolder("Guarded");

@@ -82,15 +82,16 @@ namespace IxneTra.DataAccess
                     command.CommandText = "SELECT * FROM FileInformation where FILEID = @fileId";
                     command.Parameters.AddWithValue("@fileId", fileId ?? string.Empty);
 
-                    SQLiteDataReader sqlite_datareader = command.ExecuteReader();
-
-                    while (sqlite_datareader.Read())
+                    using (SQLiteDataReader sqlite_datareader = command.ExecuteReader())
                     {
-                        // Columns are read by position from SELECT *: 0 is FILEID, 1 is FILENAME
-                        // and 2 is FILEPATH. This holds only while the CREATE TABLE order is kept.
-                        fileInformation.FileId = sqlite_datareader.GetString(0);
-                        fileInformation.FileName = sqlite_datareader.GetString(1);
-                        fileInformation.FilePath = sqlite_datareader.GetString(2);
+                        while (sqlite_datareader.Read())
+                        {
+                            // Columns are read by position from SELECT *: 0 is FILEID, 1 is FILENAME
+                            // and 2 is FILEPATH. This holds only while the CREATE TABLE order is kept.
+                            fileInformation.FileId = sqlite_datareader.GetString(0);
+                            fileInformation.FileName = sqlite_datareader.GetString(1);
+                            fileInformation.FilePath = sqlite_datareader.GetString(2);
+                        }
                     }
                 }
             }
@@ -112,13 +113,14 @@ namespace IxneTra.DataAccess
                     command.Parameters.AddWithValue("@fileName", fileName ?? string.Empty);
                     command.Parameters.AddWithValue("@filePath", filePath ?? string.Empty);
 
-                    SQLiteDataReader sqlite_datareader = command.ExecuteReader();
-
-                    while (sqlite_datareader.Read())
+                    using (SQLiteDataReader sqlite_datareader = command.ExecuteReader())
                     {
-                        fileInformation.FileId = sqlite_datareader.GetString(0);
-                        fileInformation.FileName = sqlite_datareader.GetString(1);
-                        fileInformation.FilePath = sqlite_datareader.GetString(2);
+                        while (sqlite_datareader.Read())
+                        {
+                            fileInformation.FileId = sqlite_datareader.GetString(0);
+                            fileInformation.FileName = sqlite_datareader.GetString(1);
+                            fileInformation.FilePath = sqlite_datareader.GetString(2);
+                        }
                     }
                 }
             }
@@ -160,8 +162,9 @@ namespace IxneTra.DataAccess
             }
         }
         /// <summary>
-        /// Rewrites the path prefix of every row under oldPath. For example, oldPath "C:\Sync\A"
-        /// with newPath "C:\Sync\B" turns "C:\Sync\A\Docs" into "C:\Sync\B\Docs".
+        /// Rewrites the path prefix of every row at or under oldPath. For example, oldPath
+        /// "C:\Sync\A" with newPath "C:\Sync\B" turns "C:\Sync\A\Docs" into "C:\Sync\B\Docs",
+        /// and leaves "C:\Sync\AB" alone.
         /// </summary>
         public void ChangePath(string oldPath, string NewPath)
         {
@@ -170,7 +173,7 @@ namespace IxneTra.DataAccess
                 using (SQLiteCommand command = m_dbConnection.CreateCommand())
                 {
                     m_dbConnection.Open();
-                    command.CommandText = "UPDATE FileInformation SET FILEPATH = REPLACE(FILEPATH, @oldPath, @newPath) WHERE FILEPATH like @oldPath || '%'";
+                    command.CommandText = "UPDATE FileInformation SET FILEPATH = @newPath || substr(FILEPATH, length(@oldPath) + 1) WHERE FILEPATH = @oldPath OR (substr(FILEPATH, 1, length(@oldPath)) = @oldPath AND substr(FILEPATH, length(@oldPath) + 1, 1) IN ('/', '\\'))";
                     command.Parameters.AddWithValue("@oldPath", oldPath ?? string.Empty);
                     command.Parameters.AddWithValue("@newPath", NewPath ?? string.Empty);
                     command.ExecuteNonQuery();

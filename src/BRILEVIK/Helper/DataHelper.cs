@@ -63,9 +63,8 @@ namespace BRILEVIK.Helper
 
         public static bool matchExactString(String value1, String value2)
         {
-            // value2 is used as a regular expression pattern, so a match anywhere inside value1
-            // returns true. A null argument throws ArgumentNullException.
-            if (Regex.IsMatch(value1, value2))
+            // True only when both strings are equal, character for character.
+            if (string.Equals(value1, value2))
             {
                 return true;
             }
