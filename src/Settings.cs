@@ -491,7 +491,9 @@ namespace IxneTra
                 }
                 else
                 {
-                    // On an empty folder the previous rows stay bound and only the label is shown.
+                    // On an empty folder the rows of files gone since are dropped and the label is
+                    // shown.
+                    grdRecentFiles.DataSource = query.ToList();
                     lblFiles.Show();
                 }
             }
