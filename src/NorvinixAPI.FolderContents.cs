@@ -22,7 +22,7 @@ namespace IxneTra
         {
             try
             {
-                string TempaccountName2 = Common.ReplaceChars(TempaccountName);
+                string accountFolderName = Common.ReplaceChars(TempaccountName);
                 HttpClient client = new HttpClient();
                 string url = string.Empty;
                 if (id != 0)
@@ -39,21 +39,20 @@ namespace IxneTra
                 if (CheckTokenValidity(ref response))
                     return;
                 dynamic dynObj = JsonConvert.DeserializeObject(response.Content.ReadAsStringAsync().Result);
-                string dirOrFile = "Folder" == "Folder" ? "folders" : "files";
-                Boolean folderExist = true;
-                foreach (var item in dynObj[dirOrFile])
+                Boolean isLeafFolder = true;
+                foreach (var item in dynObj["folders"])
                 {
-                    folderExist = false;
+                    isLeafFolder = false;
                 }
-                if (!folderExist)
+                if (!isLeafFolder)
                 {
-                    foreach (var item in dynObj[dirOrFile])
+                    foreach (var item in dynObj["folders"])
                     {
                         int tempFolderId = item["id"];
                         string tempFolderName = Convert.ToString(item["name"]);
                         var option = JsonConvert.DeserializeObject(Convert.ToString(item["permissions"]));
                         bool canDowload = option != null && option.canDownload != null ? option.canDownload : true;
-                        SyncFolder(tempFolderId, tempFolderName, section, TempaccountName2, accountId.ToString(), canDowload);
+                        SyncFolder(tempFolderId, tempFolderName, section, accountFolderName, accountId.ToString(), canDowload);
                     }
                     foreach (var fileItem in dynObj["files"])
                     {
@@ -61,7 +60,7 @@ namespace IxneTra
                         string filename = Convert.ToString(fileItem["name"]);
                         var fileoption = JsonConvert.DeserializeObject(Convert.ToString(fileItem["permissions"]));
                         bool filecanDowload = fileoption != null && fileoption.canDownload != null ? fileoption.canDownload : true;
-                        SyncFile(fileid, filename, section, TempaccountName2, accountId.ToString(), filecanDowload);
+                        SyncFile(fileid, filename, section, accountFolderName, accountId.ToString(), filecanDowload);
                     }
                     currentPath = Common.RemoveLastFolderFromString(currentPath);
                 }
@@ -76,23 +75,23 @@ namespace IxneTra
                         var fileoption = JsonConvert.DeserializeObject(Convert.ToString(item["permissions"]));
                         bool fileDownload = fileoption != null && fileoption.canDownload != null ? fileoption.canDownload : true;
 
-                        SyncFile(fileid, filename, section, TempaccountName2, accountId.ToString(), fileDownload);
+                        SyncFile(fileid, filename, section, accountFolderName, accountId.ToString(), fileDownload);
                     }
-                    string pathcur = Path.Combine(Path.Combine(Common.GetWorkingDirectory(), "Norvinix\\" + TempaccountName2), section) + "/" + currentPath;
+                    string pathcur = Path.Combine(Path.Combine(Common.GetWorkingDirectory(), "Norvinix\\" + accountFolderName), section) + "/" + currentPath;
                     if (Directory.Exists(pathcur))
                     {
                         // A ".tmp" file is a download of SyncFile still being written.
                         foreach (string item in (Directory.GetFiles(pathcur).ToList()).Where(x => !x.EndsWith(".ini") && !x.EndsWith(".tmp")))
                         {
-                            var canDowload = true;
+                            var allowDeletion = true;
                             FileInfo file = new FileInfo(item);
-                            foreach (var itemm in dynObj["files"])
+                            foreach (var fileItem in dynObj["files"])
                             {
-                                string filename = Convert.ToString(itemm["name"]);
+                                string filename = Convert.ToString(fileItem["name"]);
                                 if (filename == file.Name)
-                                    canDowload = false;
+                                    allowDeletion = false;
                             }
-                            if (canDowload)
+                            if (allowDeletion)
                             {
                                 File.Delete(file.FullName);
                             }
