@@ -47,7 +47,7 @@ namespace IxneTra
                         // "NA" from FolderExist means no mapped folder exists for the account, so
                         // the default Norvinix\<accountName> path under the working directory is
                         // used.
-                        path = accountPath == "NA" ? path = Path.Combine(path, @"Norvinix\" + account.accountName) : accountPath;
+                        path = accountPath == "NA" ? Path.Combine(path, @"Norvinix\" + account.accountName) : accountPath;
 
                         string directorypath = Path.Combine(path, folder.sectionName);
                         if (account.isPartialAccount)
@@ -65,7 +65,7 @@ namespace IxneTra
                         List<string> lstCloudFolder = lstCloud.Select(c => Common.ReplaceChars(c.Name)).ToList();
                         List<string> lstCloudFiles = lstCloudFile.Select(c => Common.ReplaceChars(c.Name)).ToList();
 
-                        List<string> lstDircectories = Directory.Exists(directorypath) ? Directory.GetDirectories(directorypath, "*", SearchOption.AllDirectories).ToList() : new List<string>();
+                        List<string> lstDirectories = Directory.Exists(directorypath) ? Directory.GetDirectories(directorypath, "*", SearchOption.AllDirectories).ToList() : new List<string>();
                         // Files are compared with the cloud by bare file name only, across every
                         // subfolder, so a local file is kept when any cloud file in the section
                         // has the same name, whatever folder holds it. The $norvinixInfo.ini and
@@ -76,7 +76,7 @@ namespace IxneTra
                         // names passed through ReplaceChars, so local names must use the same
                         // replaced characters or every folder would count as missing. Both queries
                         // are lazy and are evaluated during the loops below.
-                        var folderAction = lstDircectories.Where(item => !lstCloudFolder.Contains(Common.GetLastFolder(item)));
+                        var folderAction = lstDirectories.Where(item => !lstCloudFolder.Contains(Common.GetLastFolder(item)));
                         var fileAction = lstFiles.Where(item => !lstCloudFiles.Contains(Common.GetLastFolder(item)));
 
                         foreach (var fd in folderAction)
@@ -101,7 +101,7 @@ namespace IxneTra
                                 VeldefenSyncingLog.DeleteTaskLog("*** FOLDER ON CLOUD *** -> " + cloudItems);
 
                                 string localItems = "";
-                                foreach (var cl in lstDircectories)
+                                foreach (var cl in lstDirectories)
                                 {
                                     localItems = localItems + cl + Environment.NewLine;
                                 }
@@ -115,14 +115,12 @@ namespace IxneTra
                                 // the same path from being added twice.
                                 lock (_lock)
                                 {
-                                    string fullname;
-                                    fullname = fd.ToString();
-                                    if (!Global.Contains(fullname, WatcherChangeTypes.Deleted))
+                                    if (!Global.Contains(fd, WatcherChangeTypes.Deleted))
                                     {
                                         Global.ChangesCollections.Add(new ChangesCollection()
                                         {
-                                            FullName = fullname,
-                                            Name = Common.GetLastFolder(fd.ToString()),
+                                            FullName = fd,
+                                            Name = Common.GetLastFolder(fd),
                                             Type = WatcherChangeTypes.Deleted,
                                             isFile = false,
                                             isProcessable = false
@@ -131,13 +129,13 @@ namespace IxneTra
                                     // Recursive delete removes the whole subtree, so subfolders
                                     // that were also missing from the cloud are gone when their
                                     // turn comes.
-                                    Directory.Delete(fd.ToString(), true);
+                                    Directory.Delete(fd, true);
                                 }
                             }
 
                             if (action == ActionToPerform.Upload)
                             {
-                                string folderPath = fd.ToString();
+                                string folderPath = fd;
                                 try
                                 {
                                     string parentid = "0";
@@ -211,12 +209,12 @@ namespace IxneTra
                             // pass even if the cloud no longer lists it.
                             if (action == ActionToPerform.Remove && info.LastAccessTime < DateTime.Now.AddMinutes(-55))
                             {
-                                Common.Delete(fz.ToString());
+                                Common.Delete(fz);
                             }
 
                             if (action == ActionToPerform.Upload)
                             {
-                                string filePath = fz.ToString();
+                                string filePath = fz;
                                 try
                                 {
                                     string parentid = "0";
@@ -238,7 +236,6 @@ namespace IxneTra
                                     {
                                         try
                                         {
-                                            var url = APIConstants.Files;
                                             var filelist = APIHelper.GetNorvinixList("File", parentid);
                                             var FileName = Common.GetLastFolder(filePath);
                                             // The upload is skipped when the cloud folder already
@@ -299,60 +296,54 @@ namespace IxneTra
         }
 
         [AuthorInfo(message = "Accounts & Sections | Upload & Remove while idlesync is being executed")]
-        private static int ManageUnwanted(ActionToPerform action, RemovalType removalType, List<string> args, string args1 = "", string idAccount = "", bool isPartialAccount = false, List<string> accountNames = null)
+        private static int ManageUnwanted(ActionToPerform action, RemovalType removalType, List<string> cloudItems, string accountName = "", string idAccount = "", bool isPartialAccount = false, List<string> accountNames = null)
         {
             try
             {
                 if (removalType == RemovalType.Account)
                 {
                     string rootfolder = Path.Combine(Common.GetWorkingDirectory(), "Norvinix");
-                    List<string> lstCloudAccount = Directory.GetDirectories(rootfolder, "*", SearchOption.TopDirectoryOnly).ToList();
+                    List<string> lstLocalAccount = Directory.GetDirectories(rootfolder, "*", SearchOption.TopDirectoryOnly).ToList();
                     List<string> lstFilesAccount = Directory.GetFiles(rootfolder, "*", SearchOption.TopDirectoryOnly).Where(name => !name.Contains("$norvinixInfo.ini") && !name.Contains("desktop.ini")).ToList();
                     List<string> accountPath = new List<string>();
-                    foreach (var account in args)
+                    foreach (var account in cloudItems)
                     {
                         string folder = Common.FolderExist(account, true);
-                        accountPath.Add(folder == "NA" && accountNames != null ? Path.Combine(rootfolder, accountNames[args.IndexOf(account)]) : folder);
+                        accountPath.Add(folder == "NA" && accountNames != null ? Path.Combine(rootfolder, accountNames[cloudItems.IndexOf(account)]) : folder);
                     }
                     // An account whose path FolderExist reports as "NA" keeps its default
                     // Norvinix\<accountName> folder, which the sections synced into. Every other
                     // top-level folder not mapped to a current cloud account is removed.
-                    var accountifoFoldersToAct = lstCloudAccount.Where(item => !accountPath.Contains(item));
+                    var accountFoldersToAct = lstLocalAccount.Where(item => !accountPath.Contains(item));
 
                     // Every loose file at the Norvinix root other than the marker files is deleted
                     // on a Remove pass, with no age check.
                     foreach (var fz in lstFilesAccount)
                     {
-                        FileInfo info = new FileInfo(fz);
-
                         if (action == ActionToPerform.Remove)
                         {
-                            Common.Delete(fz.ToString());
+                            Common.Delete(fz);
                         }
                     }
 
-                    foreach (var fd in accountifoFoldersToAct)
+                    foreach (var fd in accountFoldersToAct)
                     {
-                        DirectoryInfo info = new DirectoryInfo(fd);
                         if (action == ActionToPerform.Remove)
                         {
                             lock (_lock)
                             {
-                                string fullname;
-
-                                fullname = fd.ToString();
-                                if (!Global.Contains(fullname, WatcherChangeTypes.Deleted))
+                                if (!Global.Contains(fd, WatcherChangeTypes.Deleted))
                                 {
                                     Global.ChangesCollections.Add(new ChangesCollection()
                                     {
-                                        FullName = fullname,
-                                        Name = Common.GetLastFolder(fd.ToString()),
+                                        FullName = fd,
+                                        Name = Common.GetLastFolder(fd),
                                         Type = WatcherChangeTypes.Deleted,
                                         isFile = false,
                                         isProcessable = false
                                     });
                                 }
-                                Directory.Delete(fd.ToString(), true);
+                                Directory.Delete(fd, true);
                             }
                         }
                     }
@@ -361,10 +352,10 @@ namespace IxneTra
                 {
                     string path = Common.GetWorkingDirectory();
                     string accountPath = Common.FolderExist(idAccount, true);
-                    path = accountPath == "NA" ? Path.Combine(path, @"Norvinix\" + args1) : accountPath;
-                    List<string> lstCloudSection = Directory.GetDirectories(path, "*", SearchOption.TopDirectoryOnly).ToList();
+                    path = accountPath == "NA" ? Path.Combine(path, @"Norvinix\" + accountName) : accountPath;
+                    List<string> lstLocalSection = Directory.GetDirectories(path, "*", SearchOption.TopDirectoryOnly).ToList();
                     List<string> lstFilesSection = Directory.GetFiles(path, "*", SearchOption.TopDirectoryOnly).Where(name => !name.Contains("$norvinixInfo.ini") && !name.Contains("desktop.ini")).ToList();
-                    var sectionFoldersToAct = lstCloudSection.Where(item => !args.Contains(Common.GetLastFolder(item)));
+                    var sectionFoldersToAct = lstLocalSection.Where(item => !cloudItems.Contains(Common.GetLastFolder(item)));
                     // Loose files at the account level are only removed for full accounts. In a
                     // partial account they may belong to a section that is mapped to the account
                     // folder itself.
@@ -372,36 +363,30 @@ namespace IxneTra
                     {
                         foreach (var fz in lstFilesSection)
                         {
-                            FileInfo info = new FileInfo(fz);
-
                             if (action == ActionToPerform.Remove)
                             {
-                                Common.Delete(fz.ToString());
+                                Common.Delete(fz);
                             }
                         }
                     }
                     foreach (var fd in sectionFoldersToAct)
                     {
-                        DirectoryInfo info = new DirectoryInfo(fd);
-
                         if (action == ActionToPerform.Remove)
                         {
                             lock (_lock)
                             {
-                                string fullname;
-                                fullname = fd.ToString();
-                                if (!Global.Contains(fullname, WatcherChangeTypes.Deleted))
+                                if (!Global.Contains(fd, WatcherChangeTypes.Deleted))
                                 {
                                     Global.ChangesCollections.Add(new ChangesCollection()
                                     {
-                                        FullName = fullname,
-                                        Name = Common.GetLastFolder(fd.ToString()),
+                                        FullName = fd,
+                                        Name = Common.GetLastFolder(fd),
                                         Type = WatcherChangeTypes.Deleted,
                                         isFile = false,
                                         isProcessable = false
                                     });
                                 }
-                                Directory.Delete(fd.ToString(), true);
+                                Directory.Delete(fd, true);
                             }
                         }
                     }
