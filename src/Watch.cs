@@ -109,7 +109,7 @@ namespace IxneTra
             deleteTimer.Stop();
             try
             {
-                if (Properties.Settings.Default.autometicSync && Properties.Settings.Default.autometicSync)
+                if (Properties.Settings.Default.autometicSync)
                 {
                     if (e.Name.Contains(Common.folderinfo) || e.Name.Contains(Common.desktopini))
                     {
@@ -118,7 +118,7 @@ namespace IxneTra
 
                     // For a deleted path this check runs against a path that no longer exists,
                     // which is why a deletion later decides file or folder from the extension.
-                    bool isFile = Common.DirectoryIdentify(e.FullPath) == "file" ? true : false;
+                    bool isFile = Common.DirectoryIdentify(e.FullPath) == "file";
                     FileInfo file = (new FileInfo(e.FullPath));
                     if (file.Extension.ToLower() == ".tmp")
                     {
@@ -225,7 +225,7 @@ namespace IxneTra
                             {
                                 // Default folder names are skipped because a rename follows and is
                                 // queued on its own.
-                                if (Common.GetLastFolder(e.FullPath).ToLower() == "New Folder".ToLower())
+                                if (Common.GetLastFolder(e.FullPath).ToLower() == Common.NewFolder)
                                 {
                                     return;
                                 }
@@ -250,7 +250,7 @@ namespace IxneTra
                             // Whether the deleted path was a file cannot be checked on disk, so any
                             // extension counts as a file. A folder whose name contains a dot counts
                             // as one too.
-                            isfileSystemDeleteActionFile = String.IsNullOrEmpty(file.Extension) ? false : true;
+                            isfileSystemDeleteActionFile = !String.IsNullOrEmpty(file.Extension);
                         }
                         deleteTimer.Start();
                     }
@@ -335,7 +335,7 @@ namespace IxneTra
         {
             try
             {
-                if (Properties.Settings.Default.autometicSync && Properties.Settings.Default.autometicSync)
+                if (Properties.Settings.Default.autometicSync)
                 {
 
 
@@ -345,7 +345,7 @@ namespace IxneTra
                         return;
 
                     }
-                    bool isFile = Common.DirectoryIdentify(e.FullPath) == "file" ? true : false;
+                    bool isFile = Common.DirectoryIdentify(e.FullPath) == "file";
                     // Only files are checked for the Hidden flag, so renames of hidden folders are
                     // still queued.
                     if (isFile)
