@@ -135,10 +135,10 @@ namespace IxneTra
                             {
                                 if (Common.ValidateJSON(AffectableName))
                                 {
-                                    Content c = JsonConvert.DeserializeObject<Content>(Convert.ToString(AffectableName));
-                                    if (null != c)
+                                    Content content = JsonConvert.DeserializeObject<Content>(AffectableName);
+                                    if (null != content)
                                     {
-                                        AffectableName = c.name;
+                                        AffectableName = content.name;
                                     }
                                 }
                             }
@@ -215,7 +215,7 @@ namespace IxneTra
             {
                 // For folder moves AffectableName carries JSON with the source and target folder
                 // ids, and TargetDirectory names the folder being moved.
-                FileMove fileMove = JsonConvert.DeserializeObject<FileMove>(Convert.ToString(AffectableName));
+                FileMove fileMove = JsonConvert.DeserializeObject<FileMove>(AffectableName);
                 var SourceFolderId = fileMove.source.id;
                 String TempSourcePath = Common.FolderExist(Convert.ToString(SourceFolderId), false);
                 var DestiFolderId = fileMove.target.id;
