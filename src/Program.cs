@@ -9,7 +9,7 @@ namespace IxneTra
 {
     static class Program
     {
-        static Mutex m;
+        static Mutex mutex;
 
         /// <summary>
         /// The main entry point for the application.
@@ -30,7 +30,7 @@ namespace IxneTra
                 // Named mutex keyed on the product name, requested as initially owned; createdNew
                 // is true only for the first running copy, so a second launch shows the message
                 // instead of opening another sign-in window.
-                m = new Mutex(true, Application.ProductName.ToString(), out createdNew);
+                mutex = new Mutex(true, Application.ProductName, out createdNew);
 
                 if (createdNew)
                 {
@@ -44,11 +44,11 @@ namespace IxneTra
 
                     // Released only after Application.Run returns, so the single-instance lock is
                     // held for the whole life of the sign-in window.
-                    m.ReleaseMutex();
+                    mutex.ReleaseMutex();
                 }
                 else
                 {
-                    MessageBox.Show("Application " + Application.ProductName.ToString() + " is already running");
+                    MessageBox.Show("Application " + Application.ProductName + " is already running");
                 }
 
             }

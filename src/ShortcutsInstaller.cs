@@ -199,31 +199,31 @@ namespace IxneTra
 
             try
             {
-                string shieldPackageCode = "4cd32313-9e7e-4fb9-b1f6-fc63a71731e8";
-                Microsoft.Win32.RegistryKey _HKEY_extension;
+                string strGUID = "4cd32313-9e7e-4fb9-b1f6-fc63a71731e8";
+                Microsoft.Win32.RegistryKey regKey;
 
                 // The registry view is chosen to match the OS bitness, so the keys are removed
                 // from the same view whatever the bitness of the process.
                 if (Environment.Is64BitOperatingSystem)
                 {
                     // Get the 64Bit View of Registry on a 64Bit OS
-                    _HKEY_extension = Microsoft.Win32.RegistryKey.OpenBaseKey(Microsoft.Win32.RegistryHive.LocalMachine, Microsoft.Win32.RegistryView.Registry64);
+                    regKey = Microsoft.Win32.RegistryKey.OpenBaseKey(Microsoft.Win32.RegistryHive.LocalMachine, Microsoft.Win32.RegistryView.Registry64);
                 }
                 else
                 {
                     // Get the 32Bit Normal View of Registry on a 32Bit OS
-                    _HKEY_extension = Microsoft.Win32.RegistryKey.OpenBaseKey(Microsoft.Win32.RegistryHive.LocalMachine, Microsoft.Win32.RegistryView.Registry32);
+                    regKey = Microsoft.Win32.RegistryKey.OpenBaseKey(Microsoft.Win32.RegistryHive.LocalMachine, Microsoft.Win32.RegistryView.Registry32);
                 }
 
                 // Passing false means a missing key is not an error, so uninstalling twice does
                 // not fail here.
-                _HKEY_extension.DeleteSubKeyTree("Software\\Classes\\CLSID\\{" + shieldPackageCode + "}", false);
-                _HKEY_extension.DeleteSubKey("Software\\Microsoft\\Windows\\CurrentVersion\\Explorer\\Desktop\\NameSpace\\{" + shieldPackageCode + "}", false);
+                regKey.DeleteSubKeyTree("Software\\Classes\\CLSID\\{" + strGUID + "}", false);
+                regKey.DeleteSubKey("Software\\Microsoft\\Windows\\CurrentVersion\\Explorer\\Desktop\\NameSpace\\{" + strGUID + "}", false);
 
                 // OpenSubKey returns null if this key is absent; the NullReferenceException is
                 // then caught and logged, and the exit calls below are skipped.
-                var hideDesktopIconsKey = _HKEY_extension.OpenSubKey(@"Software\Microsoft\Windows\CurrentVersion\Explorer\HideDesktopIcons\NewStartPanel", true);
-                hideDesktopIconsKey.DeleteValue("{" + shieldPackageCode + "}", false);
+                var hideDesktopIconsKey = regKey.OpenSubKey(@"Software\Microsoft\Windows\CurrentVersion\Explorer\HideDesktopIcons\NewStartPanel", true);
+                hideDesktopIconsKey.DeleteValue("{" + strGUID + "}", false);
                 // Ends this process after cleanup; any code after this point in the uninstall
                 // sequence does not run.
                 Application.Exit();
