@@ -185,7 +185,7 @@ namespace IxneTra
 
         #endregion
 
-        #region Valuses taken from button
+        #region Values taken from button
         private void exitToolStripMenuItem_Click(object sender, EventArgs e)
         {
             // Environment.Exit ends the process even if foreground threads are still running after
@@ -275,7 +275,7 @@ namespace IxneTra
             try
             {
                 var dataGrid = sender as DataGridView;
-                // Column 0 is the icon column inserted by colorOnAtlernative, so index 1 is the
+                // Column 0 is the icon column inserted by FormatRecentFilesGrid, so index 1 is the
                 // bound Name column.
                 if (dataGrid.Columns[e.ColumnIndex].Index == 1)
                 {
@@ -306,7 +306,7 @@ namespace IxneTra
 
                 var cell = this.grdRecentFiles.Rows[e.RowIndex].Cells[0] as DataGridViewImageCell;
                 var obj = Properties.Resources.ResourceManager.GetObject(Common.GetExtension(str), Properties.Resources.Culture);
-                // With no resource for the extension, the default icon set in colorOnAtlernative
+                // With no resource for the extension, the default icon set in FormatRecentFilesGrid
                 // stays. The icon is set once per row (Zoom marks it): each new value repaints the
                 // row, which formats it again.
                 if (obj != null && cell.ImageLayout != DataGridViewImageCellLayout.Zoom)
@@ -437,10 +437,8 @@ namespace IxneTra
             {
                 var root = Path.Combine(Common.GetWorkingDirectory(), "Norvinix");
 
-                List<string> files = new List<string>();
-                
                 // A single blank row creates the Name, Path, Updated and UpdatedDate columns at
-                // startup so colorOnAtlernative can hide and size them. Its property names must
+                // startup so FormatRecentFilesGrid can hide and size them. Its property names must
                 // stay equal to the anonymous type in BindRecentFiles.
                 List<ListFile> list = new List<ListFile>() { new ListFile() { Name = "", Path = "", Updated = "", UpdatedDate = DateTime.Now } };
                
@@ -449,7 +447,7 @@ namespace IxneTra
                     grdRecentFiles.DataSource = list.ToList();
                     if (isRefresh == "")
                     {
-                        colorOnAtlernative();
+                        FormatRecentFilesGrid();
                     }
                     lblFiles.Show();
                 }
@@ -481,11 +479,11 @@ namespace IxneTra
                 {
                     grdRecentFiles.DataSource = query.ToList();
                     // Only the initial dummy bind passes an empty string. Refreshes skip grid
-                    // setup, because colorOnAtlernative inserts another icon column every time it
+                    // setup, because FormatRecentFilesGrid inserts another icon column every time it
                     // runs.
                     if (isRefresh == "")
                     {
-                        colorOnAtlernative();
+                        FormatRecentFilesGrid();
                     }
                     lblFiles.Hide();
                 }
@@ -504,7 +502,7 @@ namespace IxneTra
 
         }
 
-        private void colorOnAtlernative()
+        private void FormatRecentFilesGrid()
         {
             var objFileIcon = new DataGridViewImageColumn();
             System.Drawing.Image file = IxneTra.Properties.Resources.file2;
@@ -527,7 +525,7 @@ namespace IxneTra
             grdRecentFiles.RowTemplate.Height = 45;
             var padding = new Padding(9, 5, 0, 5);
             grdRecentFiles.RowTemplate.DefaultCellStyle.Padding = padding;
-            grdRecentFiles.RowTemplate.DefaultCellStyle.SelectionBackColor = Color.SlateGray; ;
+            grdRecentFiles.RowTemplate.DefaultCellStyle.SelectionBackColor = Color.SlateGray;
             grdRecentFiles.RowTemplate.DefaultCellStyle.SelectionForeColor = Color.Black;
         }
 
