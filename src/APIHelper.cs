@@ -205,8 +205,6 @@ namespace IxneTra
         {
             try
             {
-                string responseStr = string.Empty;
-
                 HttpClient httpClient = new HttpClient()
                 {
                     DefaultRequestHeaders =
@@ -238,8 +236,6 @@ namespace IxneTra
         {
             try
             {
-                string responseStr = string.Empty;
-
                 HttpClient httpClient = new HttpClient()
                 {
                     DefaultRequestHeaders =
@@ -268,8 +264,6 @@ namespace IxneTra
         {
             try
             {
-                string responseStr = string.Empty;
-
                 HttpClient httpClient = new HttpClient()
                 {
                     DefaultRequestHeaders =

@@ -424,11 +424,9 @@ namespace IxneTra
 
             for (int i = 0; i < folders.Count; i++)
             {
-                var l = APIHelper.GetNorvinixList("File", folders[i].id);
-                list.AddRange(l);
+                list.AddRange(APIHelper.GetNorvinixList("File", folders[i].id));
             }
-            var list2 = APIHelper.GetNorvinixList("File", sectionId);
-            list.AddRange(list2);
+            list.AddRange(APIHelper.GetNorvinixList("File", sectionId));
             return list;
         }
         /// <summary>
