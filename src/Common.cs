@@ -207,7 +207,7 @@ namespace IxneTra
         }
 
         /// <summary>
-        /// Never deletes a marker or desktop.ini, and skips any path that DataBase.IsFileExits
+        /// Never deletes a marker or desktop.ini, and skips any path that DataBase.IsFileExists
         /// reports. The name check uses Contains, so any path that includes those names anywhere is
         /// skipped.
         /// </summary>
@@ -215,7 +215,7 @@ namespace IxneTra
         {
             try
             {
-                if (!path.Contains("$norvinixInfo.ini") && !path.Contains("desktop.ini") && !new DataBase().IsFileExits(path))
+                if (!path.Contains("$norvinixInfo.ini") && !path.Contains("desktop.ini") && !new DataBase().IsFileExists(path))
                 {
                     File.Delete(path);
                 }

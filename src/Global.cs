@@ -10,7 +10,7 @@ namespace IxneTra
         public static bool isUserLogin { get; set; }
         public static bool isSyncing;
         public static bool isSyncingEnabled { get; set; }
-        public static bool IsOffileCheckDone { get; set; } = false;
+        public static bool IsOfflineCheckDone { get; set; } = false;
         /// <summary>
         /// A shared static list with no locking; callers on different threads must coordinate
         /// access themselves.

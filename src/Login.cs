@@ -110,7 +110,7 @@ namespace IxneTra
                 // watcher starts (its events move lastSyncedTime on): the first full sync removes
                 // local files that the cloud does not list.
                 if (NorvinixAPI.CheckOfflineChanges() == 0)
-                    Global.IsOffileCheckDone = true;
+                    Global.IsOfflineCheckDone = true;
                 if (watch == null)
                     watch = new Watch();
                 if (syncTimer == null)
@@ -126,7 +126,7 @@ namespace IxneTra
                 {
                     try
                     {
-                        for (int i = 0; i < 600 && !Global.IsOffileCheckDone && Global.isUserLogin; i++)
+                        for (int i = 0; i < 600 && !Global.IsOfflineCheckDone && Global.isUserLogin; i++)
                             Thread.Sleep(500);
                         if (Global.isUserLogin)
                             NorvinixAPI.GetFolderId().Wait();

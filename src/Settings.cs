@@ -385,7 +385,7 @@ namespace IxneTra
             }
 
             BindRecentFiles("refresh");
-            if(!Global.IsOffileCheckDone)
+            if(!Global.IsOfflineCheckDone)
             {
                 lblSyncing.Text = "Checking offline changes...";
             }

@@ -285,7 +285,7 @@ namespace IxneTra
                 // they are matched by full path as returned by FolderExist.
                 ManageUnwanted(action, RemovalType.Account, accountList.Select(x => x.accountId).ToList(), accountNames: accountList.Select(x => x.accountName).ToList());
                 GC.Collect();
-                Global.IsOffileCheckDone = true;
+                Global.IsOfflineCheckDone = true;
                 return 1;
             }
             catch (Exception ex)

@@ -28,9 +28,9 @@ namespace IxneTra.Tests
                 System.AppDomain.CurrentDomain.ExecuteAssembly(program);
             }
             // The offline check's upload pass, which pausing does not stop, is over before the popup opens.
-            Global.IsOffileCheckDone = false;
+            Global.IsOfflineCheckDone = false;
             StandIn.SignIn();
-            Assert.True(StandIn.WaitFor(() => Global.IsOffileCheckDone && File.Exists(Local("Acme/Projects/Alpha/Drafts/draft1.txt"))
+            Assert.True(StandIn.WaitFor(() => Global.IsOfflineCheckDone && File.Exists(Local("Acme/Projects/Alpha/Drafts/draft1.txt"))
                 && !string.IsNullOrEmpty(new DataBase().GetIDFile(Local("Acme/Projects/Alpha/Drafts"), "draft1.txt").FileId), 60));
             Settings popup = new Settings();
             popup.Show();

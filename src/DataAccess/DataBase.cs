@@ -196,7 +196,7 @@ namespace IxneTra.DataAccess
                 }
             }
         }
-        public bool IsFileExits(string path)
+        public bool IsFileExists(string path)
         {
             return true;
         }
