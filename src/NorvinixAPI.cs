@@ -47,8 +47,8 @@ namespace IxneTra
                 
                 // "NA" from FolderExist means no folder is recorded for the account, so the
                 // default folder under the working directory is used.
-                var createFolder = acntPath== "NA" ? Path.Combine(wDir, @"Norvinix\" + AccountName) : acntPath;
-                if (File.Exists(Path.Combine(createFolder, section) + "/" + path + "/" + Name))
+                var accountFolder = acntPath== "NA" ? Path.Combine(wDir, @"Norvinix\" + AccountName) : acntPath;
+                if (File.Exists(Path.Combine(accountFolder, section) + "/" + path + "/" + Name))
                 {
                     if (!canDownload)
                     {
@@ -57,7 +57,7 @@ namespace IxneTra
                         // as a local deletion.
                         lock (_lock)
                         {
-                            string fPath = Path.Combine(createFolder, section) + "/" + path + "/" + Name;
+                            string fPath = Path.Combine(accountFolder, section) + "/" + path + "/" + Name;
                             if (!Global.Contains(fPath, WatcherChangeTypes.Deleted))
                                 Global.ChangesCollections.Add(new ChangesCollection
                                 {
@@ -84,7 +84,7 @@ namespace IxneTra
                     {
                         // The body goes to a ".tmp" file first so the final name only appears once
                         // the whole download has been written; a leftover ".tmp" is truncated.
-                        using (var outputStream = File.Create(Path.Combine(createFolder, section) + "/" + path + "/" + Name + ".tmp"))
+                        using (var outputStream = File.Create(Path.Combine(accountFolder, section) + "/" + path + "/" + Name + ".tmp"))
                         {
                             HttpContent content = new StreamContent(await response.Content.ReadAsStreamAsync());
                             await content.CopyToAsync(outputStream);
@@ -94,7 +94,7 @@ namespace IxneTra
                             // user edit to upload.
                             lock (_lock)
                             {
-                                string fPath = Path.Combine(createFolder, section) + "/" + path + "/" + Name;
+                                string fPath = Path.Combine(accountFolder, section) + "/" + path + "/" + Name;
                                 if (!Global.Contains(fPath, WatcherChangeTypes.All))
                                     Global.ChangesCollections.Add(new ChangesCollection
                                     {
@@ -106,13 +106,13 @@ namespace IxneTra
                                     });
                                 // If the target already exists, the existing file is kept and the
                                 // freshly downloaded copy is discarded.
-                                if (!File.Exists(Path.Combine(createFolder, section) + "/" + path + "/" + Name))
+                                if (!File.Exists(Path.Combine(accountFolder, section) + "/" + path + "/" + Name))
                                 {
-                                    File.Move(Path.Combine(createFolder, section) + "/" + path + "/" + Name + ".tmp", Path.Combine(createFolder, section) + "/" + path + "/" + Name);
+                                    File.Move(Path.Combine(accountFolder, section) + "/" + path + "/" + Name + ".tmp", Path.Combine(accountFolder, section) + "/" + path + "/" + Name);
                                 }
                                 else
                                 {
-                                    File.Delete(Path.Combine(createFolder, section) + "/" + path + "/" + Name + ".tmp");
+                                    File.Delete(Path.Combine(accountFolder, section) + "/" + path + "/" + Name + ".tmp");
                                 }
                             }
                         }
@@ -123,7 +123,7 @@ namespace IxneTra
                         var fileIdFromDatabase = dataBase.FillFileInformation(id.ToString()).FileId;
                         if (string.IsNullOrEmpty(fileIdFromDatabase))
                         {
-                            var filePath = Path.Combine(createFolder, section);
+                            var filePath = Path.Combine(accountFolder, section);
                             if (!string.IsNullOrEmpty(path))
                             {
                                 // path is appended without a separator, so it is expected to begin
@@ -150,11 +150,11 @@ namespace IxneTra
                 string Name = Common.ReplaceChars(TempName);
                 string section = Common.ReplaceChars(TempSection);
                 string path = currentPath;
-                var createFolder = Path.Combine(Path.Combine(Path.Combine(Path.Combine(Common.GetWorkingDirectory(), @"Norvinix\" + AccountName), section), path), Name);
-                if (Global.Contains(createFolder, WatcherChangeTypes.Created))
+                var filePath = Path.Combine(Path.Combine(Path.Combine(Path.Combine(Common.GetWorkingDirectory(), @"Norvinix\" + AccountName), section), path), Name);
+                if (Global.Contains(filePath, WatcherChangeTypes.Created))
                     Global.ChangesCollections.Remove(new ChangesCollection
                     {
-                        FullName = Path.Combine(createFolder, Name),
+                        FullName = Path.Combine(filePath, Name),
                         Name = Common.GetLastFolder(Name),
                         Type = WatcherChangeTypes.Created,
                         isFile = true,
