@@ -444,6 +444,16 @@ namespace IxneTra
                 string path = change.FullName;
                 string parentFolder = Common.RemoveLastFolder(path);
                 string parentId = GetParentId(parentFolder);
+                // The watcher may report a change before the new folder it sits in: the change
+                // goes back to the end of the queue until that folder's entry has given it an id.
+                if (parentId == "0" && Global.ContainsPath(parentFolder))
+                {
+                    lock (_lock)
+                    {
+                        Global.ChangesCollections.Add(change);
+                    }
+                    return;
+                }
                 DataAccess.DataBase db = new DataAccess.DataBase();
                 if (change.Type == WatcherChangeTypes.Created && !change.isFile)
                 {

@@ -104,5 +104,21 @@ namespace IxneTra.Tests
             Assert.Empty(Global.ChangesCollections);
             Assert.DoesNotContain(Cloud("Folder", "Acme/Projects"), f => f.Name == "Written By The Client");
         }
+
+        [Fact]
+        public void FileQueuedBeforeItsNewFolderArrives()
+        {
+            Directory.CreateDirectory(Local("Acme/Projects/Field Trips"));
+            File.WriteAllText(Local("Acme/Projects/Field Trips/zermatt.txt"), "trip");
+            Thread.Sleep(1500);
+            Global.ChangesCollections = new List<ChangesCollection>
+            {
+                new ChangesCollection { FullName = Local("Acme/Projects/Field Trips/zermatt.txt"), Name = "zermatt.txt", Type = WatcherChangeTypes.Created, isFile = true, isProcessable = true },
+                new ChangesCollection { FullName = Local("Acme/Projects/Field Trips"), Name = "Field Trips", Type = WatcherChangeTypes.Created, isProcessable = true }
+            };
+
+            SendUntil(() => Cloud("Folder", "Acme/Projects").Any(f => f.Name == "Field Trips" && f.id == Id("Acme/Projects/Field Trips"))
+                && Cloud("File", "Acme/Projects/Field Trips").Any(f => f.Name == "zermatt.txt"));
+        }
     }
 }
