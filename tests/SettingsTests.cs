@@ -42,6 +42,19 @@ namespace IxneTra.Tests
             ((ToolStripMenuItem)typeof(Settings).GetField(item, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(popup)).PerformClick();
         }
 
+        /// <summary>
+        /// Reads a setting back from user.config under the lock the program's saves take: Mono
+        /// writes the file in place, so a read during a save finds it half written.
+        /// </summary>
+        private static object Saved(string name)
+        {
+            lock (typeof(Properties.Settings).GetField("saveLock", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null))
+            {
+                Properties.Settings.Default.Reload();
+                return Properties.Settings.Default[name];
+            }
+        }
+
         private static bool InCloud(string name) => APIHelper.GetNorvinixList("File", Common.GetInfo(Local("Acme/Projects") + Common.folderinfo)).Any(f => f.Name == name);
 
         [Fact]
@@ -52,8 +65,7 @@ namespace IxneTra.Tests
                 Settings popup = OpenPopup();
 
                 Click(popup, "pushSyncingToolStripMenuItem");
-                Properties.Settings.Default.Reload();
-                Assert.False(Properties.Settings.Default.autometicSync);
+                Assert.False((bool)Saved("autometicSync"));
                 Assert.False(Global.isSyncingEnabled);
 
                 File.WriteAllText(Local("Acme/Projects/while-paused.txt"), "made while paused");
@@ -62,8 +74,7 @@ namespace IxneTra.Tests
                 Assert.DoesNotContain(Global.ChangesCollections.ToList(), c => c.Name == "while-paused.txt");
 
                 Click(popup, "pushSyncingToolStripMenuItem");
-                Properties.Settings.Default.Reload();
-                Assert.True(Properties.Settings.Default.autometicSync);
+                Assert.True((bool)Saved("autometicSync"));
                 Assert.True(StandIn.WaitFor(() => InCloud("while-paused.txt")));
                 popup.Close();
             }
@@ -77,9 +88,8 @@ namespace IxneTra.Tests
                 Settings popup = OpenPopup();
 
                 Click(popup, "LogoutToolStripMenuItem");
-                Properties.Settings.Default.Reload();
-                Assert.True(string.IsNullOrEmpty(Properties.Settings.Default.authkey));
-                Assert.True(string.IsNullOrEmpty(Properties.Settings.Default.refreshToken));
+                Assert.True(string.IsNullOrEmpty((string)Saved("authkey")));
+                Assert.True(string.IsNullOrEmpty((string)Saved("refreshToken")));
                 Assert.False(popup.Visible);
 
                 Login login = Application.OpenForms.OfType<Login>().Single(f => f.Visible);
